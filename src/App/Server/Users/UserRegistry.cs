@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.Net;
+using ESFramework.Server.UserManagement;
+
+namespace App.Server.Users
+{
+    /// <summary>
+    /// 用户关系表
+    /// </summary>
+    sealed class UserRegistry
+    {
+        /// <summary>
+        /// Guards both dictionaries so that every user id and its address are added and removed
+        /// together.
+        /// </summary>
+        object m_locker = new object();
+
+        /// <summary>
+        /// Two-way map: user id to UserData, and address back to user id. Each id and each address
+        /// may appear only once.
+        /// </summary>
+        IDictionary<string, UserData> m_userIDEpDic = new Dictionary<string, UserData>();
+        IDictionary<IPEndPoint, string> m_epUserIDDic = new Dictionary<IPEndPoint, string>();        
+
+
+        public void Add(UserData userData)
+        {
+            lock (m_locker)
+            {
+                // Dictionary.Add throws on a duplicate id or address. If the id is new but the
+                // address is taken, the first Add has already succeeded and the second then
+                // throws.
+                m_userIDEpDic.Add(userData.UserID, userData);
+                m_epUserIDDic.Add(userData.Address, userData.UserID);
+            }
+        }
+
+        /// <summary>
+        /// Does nothing when the id is unknown.
+        /// </summary>
+        public void Remove(string key)
+        {
+            lock (m_locker)
+            {
+                UserData userData = null;
+                if (m_userIDEpDic.ContainsKey(key))
+                {
+                    userData = m_userIDEpDic[key];
+                }
+                if (userData != null)
+                {
+                    m_userIDEpDic.Remove(key);
+                    m_epUserIDDic.Remove(userData.Address);
+                }   
+            }
+        }
+        public string GetUserIdByAddress(IPEndPoint key)
+        {
+            lock (m_locker)
+            {
+                return m_epUserIDDic.ContainsKey(key) ? m_epUserIDDic[key] : null;
+            }
+        }
+
+        public UserData GetUser(string key)
+        {
+            lock (m_locker)
+            {
+                return m_userIDEpDic.ContainsKey(key) ? m_userIDEpDic[key] : null;
+            }
+        }
+
+        public UserData GetUserByAddress(IPEndPoint key)
+        {
+            lock (m_locker)
+            {
+                return m_epUserIDDic.ContainsKey(key) ? m_userIDEpDic[m_epUserIDDic[key]] : null;
+            }
+        }
+     
+        /// <summary>
+        /// This read, like ContainsAddress and GetCount, takes no lock, so it can race with a
+        /// concurrent Add or Remove.
+        /// </summary>
+        public bool ContainsUser(string key)
+        {
+            return m_userIDEpDic.ContainsKey(key);
+        }
+
+         public bool ContainsAddress(IPEndPoint key)
+        {
+            return m_epUserIDDic.ContainsKey(key);
+        }
+
+        public IPEndPoint GetAddress(string key)
+        {
+            lock (m_locker)
+            {
+                return m_userIDEpDic.ContainsKey(key) ? m_userIDEpDic[key].Address : null;
+            }
+        }
+
+        /// <summary>
+        /// Clear all userdatas
+        /// </summary>
+        public void Clear()
+        {
+            lock (m_locker)
+            {
+                m_userIDEpDic.Clear();
+                m_epUserIDDic.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Returns a snapshot copy, so callers can enumerate it while the registry changes.
+        /// </summary>
+        public List<string> GetUserIds()
+        {
+            lock (m_locker)
+            {
+                return new List<string>(m_userIDEpDic.Keys);
+            }
+        }
+
+        public List<UserData> GetUsers()
+        {
+            lock (m_locker)
+            {
+                return new List<UserData>(m_userIDEpDic.Values);
+            }
+        }
+
+        public int GetCount()
+        {
+            return m_userIDEpDic.Count;
+        }
+       
+    }
+
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Text;
+using System.Threading;
+using Messages;
+using MessageHeaders;
+using MessageSerialization;
+using Formatters;
+using ContractFormats;
+using Contracts;
+
+namespace MessageContracts
+{
+    /// <summary>
+    /// 基于长连接(如TCP)的通信契约
+    /// </summary>
+    internal abstract class MessageFormatterBase : MessageHelper, IMessageFormatter
+    {
+        /// <summary>
+        /// Destination used by every overload that takes no destID.
+        /// </summary>
+        private static readonly string DefaultDestID = Encoding.Unicode.GetString(Convert.FromBase64String("XwAwAA=="));
+
+        private int messageIDCounter = 0;
+
+        public abstract FormatStyle ContractFormatStyle { get; }
+
+        /// <summary>
+        /// 构造消息
+        /// </summary>
+        /// <typeparam name="TBody"></typeparam>
+        /// <param name="userID"></param>
+        /// <param name="messageType"></param>
+        /// <param name="tBody"></param>
+        /// <param name="destID"></param>
+        /// <param name="messageID"></param>
+        /// <returns></returns>
+        public abstract Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody, string destID, int messageID) where TBody : class;
+
+        /// <summary>
+        /// 从消息中获取消息体(反序列)
+        /// </summary>
+        /// <typeparam name="TBody"></typeparam>
+        /// <param name="message"></param>
+        /// <returns></returns>
+        public abstract TBody DeserializeBody<TBody>(Message message) where TBody : class, new();
+
+        private int GetNextMessageID()
+        {
+            // At int.MaxValue the counter restarts at 0, so the next ID handed out is 1 instead of
+            // overflowing to a negative value.
+            if (this.messageIDCounter == int.MaxValue)
+            {
+                this.messageIDCounter = 0;
+            }
+
+            Interlocked.Increment(ref this.messageIDCounter);
+            return this.messageIDCounter;
+        }
+
+        public Message SerializeMessage(string userID, int messageType)
+        {
+            // No body is sent; null is passed as the EmptyContract value.
+            return this.SerializeMessage<EmptyContract>(userID, messageType, null, DefaultDestID, this.GetNextMessageID());
+        }
+
+        public Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody) where TBody : class
+        {
+            return this.SerializeMessage<TBody>(userID, messageType, tBody, DefaultDestID, this.GetNextMessageID());
+        }
+
+        public Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody, string destID) where TBody : class
+        {
+            return this.SerializeMessage<TBody>(userID, messageType, tBody, destID, this.GetNextMessageID());
+        }
+
+        public Message SerializeMessage<TBody>(GroupResponseHeader header, TBody tBody) where TBody : class
+        {
+            // Keeps the MessageID already in the header instead of drawing a new one, so the
+            // counter is not advanced.
+            return this.SerializeMessage<TBody>(header.UserID, header.MessageType, tBody, header.DestUserID, header.MessageID);
+        }
+
+        /// <summary>
+        /// 复制消息头，并交换发送者与接收者
+        /// </summary>
+        public GroupResponseHeader CloneHeader(GroupResponseHeader header)
+        {
+            // The swap is made on the clone so the reply goes back to the original sender, e.g. a
+            // header from A to B yields one from B to A.
+            GroupResponseHeader clone = (GroupResponseHeader)header.Clone();
+            clone.UserID = header.DestUserID;
+            clone.DestUserID = header.UserID;
+            return clone;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using ESFramework;
+using NullChannels;
+
+namespace NullChannels
+{
+    /// <summary>
+    /// Provides an adapter whose members do nothing and report no channel.
+    /// </summary>
+    internal class NullP2PChannelManager
+        : MxbyOUXB466VQk1Nd1O.IChannelEventSink
+    {
+        #region im channel members
+        /// <summary>
+        /// Always reports failure without sending, whatever the busy-channel action.
+        /// </summary>
+        public bool SendMessage(string text, ZHELOW0thsdTlr4jg3.Message message, bool flag, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
+        {
+            return false;
+        }
+        #endregion
+
+        /// <summary>
+        /// No peer channel ever exists here.
+        /// </summary>
+        public bool IsP2PChannelExist(string text)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using ESBasic.ObjectManagement.Allocating;
+using ESBasic.Serialize;
+using ESBasic.Helpers;
+using MessageHeaders;
+
+namespace StringCoding
+{
+    internal interface MessageHeader : GroupResponseHeader, ICloneable
+    {
+        /// <summary>
+        /// Encoder this header exposes for converting strings to and from bytes.
+        /// </summary>
+        TokenCoding.IMessageEncoder StringEncoder { get; }
+    }
+}
