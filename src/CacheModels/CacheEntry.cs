@@ -1,7 +1,6 @@
 using System;
-using ESBasic.ObjectManagement;
 using ESBasic;
-using ZHELOW0thsdTlr4jg3;
+using Messages;
 namespace CacheModels
 {
     /// <summary>
@@ -10,7 +9,7 @@ namespace CacheModels
     /// </summary>
     class CacheEntry
     {        
-        ZHELOW0thsdTlr4jg3.Message value;
+        Message value;
 
         DateTime expiry;
 
@@ -19,19 +18,19 @@ namespace CacheModels
         /// <summary>
         /// The key, message and time are stored as given, so a null key or message is kept as null.
         /// </summary>
-        public CacheEntry(string _key, ZHELOW0thsdTlr4jg3.Message res, DateTime time)
+        public CacheEntry(string _key, Message res, DateTime time)
         {
             this.key = _key;
             this.value = res;
             this.expiry = time;
         }
 
-        public ZHELOW0thsdTlr4jg3.Message GetValue()
+        public Message GetValue()
         {
             return value;
         }
 
-        public void SetValue(ZHELOW0thsdTlr4jg3.Message message)
+        public void SetValue(Message message)
         {
             value = message;
         }

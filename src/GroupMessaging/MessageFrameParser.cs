@@ -1,9 +1,8 @@
-using J7pU2yXgooR0tvY7oKN;
+using InvalidMessages;
 using ESFramework.Core;
-using labSiQgWSyP55COQEsN;
-using WLDJfqgu2e3nIRs7YMH;
-using ytpKORXCbyol85wmHKj;
-using bUNklSgEgxqcGIh7CFi;
+using FrameHeaders;
+using MessageFraming;
+using StreamMessages;
 
 namespace GroupMessaging
 {
@@ -62,7 +61,7 @@ namespace GroupMessaging
             else
             {
                 //调用Helper的获取Header的方法，生成MessageHeader实例
-                MessageHeader header = this.helper.dNLI5u9uZ0(array, 0);
+                MessageHeader header = this.helper.ParseFrame(array, 0);
                 if (header == null)
                 {
                     messageParser = new ParseResult(iPEndPoint, MessageInvalidType.InvalidHeader);
@@ -99,7 +98,7 @@ namespace GroupMessaging
                             // are ignored.
                             System.Buffer.BlockCopy(array, helper.MessageHeaderLength, body, 0, header.MessageBodyLength);
                         }
-                        povpGhgqIa11h6lprio message = new povpGhgqIa11h6lprio(header, body, 0, iPEndPoint);
+                        StreamMessage message = new StreamMessage(header, body, 0, iPEndPoint);
                         messageParser = new ParseResult(iPEndPoint, message);
                     }
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using ZHELOW0thsdTlr4jg3;
+using Messages;
 using ESFramework.Core;
 
 namespace InvalidMessages
@@ -11,7 +11,7 @@ namespace InvalidMessages
     /// </summary>
     internal class ParseResult
     {
-        public ParseResult(System.Net.IPEndPoint address, ZHELOW0thsdTlr4jg3.Message msg)
+        public ParseResult(System.Net.IPEndPoint address, Message msg)
         {
             this.invalidType = ESFramework.Core.MessageInvalidType.Valid;
             this.remoteAddress = address;
@@ -42,11 +42,11 @@ namespace InvalidMessages
             this.remoteAddress = iPEndPoint;
         }
 
-        public ZHELOW0thsdTlr4jg3.Message GetMessage()
+        public Message GetMessage()
         {
             return this.message;
         }
-        public void SetMessage(ZHELOW0thsdTlr4jg3.Message message)
+        public void SetMessage(Message message)
         {
             this.message = message;
         }
@@ -73,7 +73,7 @@ namespace InvalidMessages
         }
 
         private System.Net.IPEndPoint remoteAddress;
-        private ZHELOW0thsdTlr4jg3.Message message;
+        private Message message;
         private ESFramework.Core.MessageInvalidType invalidType;
     }
 }

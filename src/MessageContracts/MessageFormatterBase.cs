@@ -18,7 +18,7 @@ namespace MessageContracts
         /// <summary>
         /// Destination used by every overload that takes no destID.
         /// </summary>
-        private static readonly string DefaultDestID = Encoding.Unicode.GetString(Convert.FromBase64String("XwAwAA=="));
+        internal static readonly string DefaultDestID = System.Text.Encoding.Unicode.GetString(Convert.FromBase64String("XwAwAA=="));
 
         private int messageIDCounter = 0;
 
@@ -34,7 +34,7 @@ namespace MessageContracts
         /// <param name="destID"></param>
         /// <param name="messageID"></param>
         /// <returns></returns>
-        public abstract Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody, string destID, int messageID) where TBody : class;
+        public abstract Message CreateMessage<TBody>(string userID, int messageType, TBody tBody, string destID, int messageID) where TBody : class;
 
         /// <summary>
         /// 从消息中获取消息体(反序列)
@@ -57,33 +57,33 @@ namespace MessageContracts
             return this.messageIDCounter;
         }
 
-        public Message SerializeMessage(string userID, int messageType)
+        public Message CreateMessage(string userID, int messageType)
         {
             // No body is sent; null is passed as the EmptyContract value.
-            return this.SerializeMessage<EmptyContract>(userID, messageType, null, DefaultDestID, this.GetNextMessageID());
+            return this.CreateMessage<EmptyContract>(userID, messageType, null, DefaultDestID, this.GetNextMessageID());
         }
 
-        public Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody) where TBody : class
+        public Message CreateMessage<TBody>(string userID, int messageType, TBody tBody) where TBody : class
         {
-            return this.SerializeMessage<TBody>(userID, messageType, tBody, DefaultDestID, this.GetNextMessageID());
+            return this.CreateMessage<TBody>(userID, messageType, tBody, DefaultDestID, this.GetNextMessageID());
         }
 
-        public Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody, string destID) where TBody : class
+        public Message CreateMessage<TBody>(string userID, int messageType, TBody tBody, string destID) where TBody : class
         {
-            return this.SerializeMessage<TBody>(userID, messageType, tBody, destID, this.GetNextMessageID());
+            return this.CreateMessage<TBody>(userID, messageType, tBody, destID, this.GetNextMessageID());
         }
 
-        public Message SerializeMessage<TBody>(GroupResponseHeader header, TBody tBody) where TBody : class
+        public Message CreateMessage<TBody>(GroupResponseHeader header, TBody tBody) where TBody : class
         {
             // Keeps the MessageID already in the header instead of drawing a new one, so the
             // counter is not advanced.
-            return this.SerializeMessage<TBody>(header.UserID, header.MessageType, tBody, header.DestUserID, header.MessageID);
+            return this.CreateMessage<TBody>(header.UserID, header.MessageType, tBody, header.DestUserID, header.MessageID);
         }
 
         /// <summary>
         /// 复制消息头，并交换发送者与接收者
         /// </summary>
-        public GroupResponseHeader CloneHeader(GroupResponseHeader header)
+        public GroupResponseHeader CreateResponseHeader(GroupResponseHeader header)
         {
             // The swap is made on the clone so the reply goes back to the original sender, e.g. a
             // header from A to B yields one from B to A.

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ESPlus.Core;
 using ESPlus.Serialization;
-using ESFramework.Engine.ContractStyle.Stream;
 using Messages;
 using MessageContracts;
 using FrameHeaders;
@@ -83,7 +81,7 @@ namespace StreamSerialization
         /// <param name="destID"></param>
         /// <param name="messageID"></param>
         /// <returns></returns>
-        public override Message SerializeMessage<TBody>(string userID, int messageType, TBody tBody, string destID, int messageID)
+        public override Message CreateMessage<TBody>(string userID, int messageType, TBody tBody, string destID, int messageID)
         {
             byte[] messageBody = null;
 

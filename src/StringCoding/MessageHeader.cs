@@ -1,7 +1,4 @@
 using System;
-using ESBasic.ObjectManagement.Allocating;
-using ESBasic.Serialize;
-using ESBasic.Helpers;
 using MessageHeaders;
 
 namespace StringCoding

@@ -1,6 +1,7 @@
 namespace App.Net.Streams
 {
     using System.Net.Sockets;
+    using TokenCoding;
 
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 
 namespace ESFramework.Server.UserManagement
 {
@@ -26,6 +27,9 @@ namespace ESFramework.Server.UserManagement
         public DateTime LastHeatTime;
 
         public P2PAddress PublicAddr;
+
+        //用户的地址
+        public IPEndPoint Address;
                 
         //构建机器GUID,用于唯一标识一个会话. 客户端不需要知道
         public Guid UserGuid

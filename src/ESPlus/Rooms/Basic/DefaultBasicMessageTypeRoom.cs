@@ -1,0 +1,16 @@
+using ESPlus.Application.Basic;
+
+namespace ESPlus.Rooms.Basic
+{
+    /// <summary>
+    /// 内置消息类型的取值，与其它Room的取值互不相同
+    /// </summary>
+    public class DefaultBasicMessageTypeRoom : BasicMessageTypeRoom
+    {
+        public override int PingByServer { get { return 1001; } }
+        public override int PingByP2PChannel { get { return 1002; } }
+        public override int PingAck { get { return 1003; } }
+        public override int BeingPushedOutNotify { get { return 1004; } }
+        public override int BeingKickedOutNotify { get { return 1005; } }
+    }
+}

@@ -1,0 +1,9 @@
+using ContractFormats;
+
+namespace Formatters
+{
+    internal interface IMessageFormatter
+    {
+        FormatStyle ContractFormatStyle { get; }
+    }
+}
