@@ -19,7 +19,7 @@ namespace ServerMessageValidation
             m_appServerID = appServerID;
         } 
 
-        public ParseResult ValidateMessage(System.Net.IPEndPoint iPEndPoint, byte[] array)
+        public ParseResult ParseMessage(System.Net.IPEndPoint iPEndPoint, byte[] array)
         {
             // A null datagram yields null rather than a ParseResult, so callers must test for
             // null.
