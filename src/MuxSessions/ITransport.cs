@@ -296,8 +296,8 @@ namespace MuxSessions
             }
             else if (count == 0)
             {
-                // New data with no resends grows it; 20 becomes 24.
-                this._sendingQueueSize = (int)(this._sendingQueueSize * 1.2);
+                // New data with no resends grows it by at least one; 20 becomes 24, 4 becomes 5.
+                this._sendingQueueSize = Math.Max(this._sendingQueueSize + 1, (int)(this._sendingQueueSize * 1.2));
             }
             else
             {
