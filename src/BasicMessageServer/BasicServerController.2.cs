@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.Net ;
 
-using ESBasic.Helpers;
 using ESFramework.Server.FrameworkCore;
 using ESFramework.Server.UserManagement;
 using ESPlus.Application.Basic.Server;
 using ESPlus.Application.Basic;
 using ESFramework;
-using g1lNbqJcVgy566bOe8;
-using ZHELOW0thsdTlr4jg3;
-using OmDf8PpRgtr81rwL0i;
-using VBh4EQgdZ4Ghevku7Tb;
-using TL6PmyXttwRheorfuJt;
+using MessageSerialization;
+using Messages;
+using MessageHeaders;
+using Contracts;
 
 
 namespace BasicMessageServer
@@ -72,7 +69,7 @@ namespace BasicMessageServer
             //【查询某个用户的IPE】
             if (message.Header.MessageType == this.messageTypeRoom.GetUserIPE)
             {
-                QueryIPEContract queryIpeContract = this.messageHelper.ParseBody<QueryIPEContract>(message);
+                QueryIPEContract queryIpeContract = this.messageHelper.DeserializeBody<QueryIPEContract>(message);
                 GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
                 UserData userData = this.platformUserManager.GetUserData(queryIpeContract.UserID);
                 UserIpeResContract userIpeContract;
@@ -91,7 +88,7 @@ namespace BasicMessageServer
             if (message.Header.MessageType == this.messageTypeRoom.Logon)
             {
                 GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
-                ReqLogonContract logonReq = this.messageHelper.ParseBody<ReqLogonContract>(message);
+                ReqLogonContract logonReq = this.messageHelper.DeserializeBody<ReqLogonContract>(message);
                 string sessionID = null;               
                 
                 //验证用户.
@@ -120,7 +117,7 @@ namespace BasicMessageServer
             //【踢其他人出去】
             if (message.Header.MessageType == this.messageTypeRoom.KickOut)
             {
-                KickOutContract kickOutContract = this.messageHelper.ParseBody<KickOutContract>(message);
+                KickOutContract kickOutContract = this.messageHelper.DeserializeBody<KickOutContract>(message);
                 IPEndPoint ipe = this.userManager.GetUserAddress(kickOutContract.UserBeKickedOut);                     
                 if (ipe != null)
                 {
@@ -140,7 +137,7 @@ namespace BasicMessageServer
             if (message.Header.MessageType == messageTypeRoom.QueryOnline)
             {
                 GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
-                QueryOnlineContract reqContract = this.messageHelper.ParseBody<QueryOnlineContract>(message); 
+                QueryOnlineContract reqContract = this.messageHelper.DeserializeBody<QueryOnlineContract>(message); 
                 bool online = this.platformUserManager.IsUserOnLine(reqContract.UserID);
                 ResOnlineContract res = new ResOnlineContract(online);
                 return this.messageHelper.CreateMessage<ResOnlineContract>(header, res);
@@ -148,7 +145,7 @@ namespace BasicMessageServer
             if (message.Header.MessageType == messageTypeRoom.QueryOnlines)
             {
                 GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
-                List<string> reqContract = this.messageHelper.ParseBody<List<string>>(message);
+                List<string> reqContract = this.messageHelper.DeserializeBody<List<string>>(message);
                 Dictionary<string, bool> dict = new Dictionary<string, bool>();
                 foreach (string s in reqContract)
                 {

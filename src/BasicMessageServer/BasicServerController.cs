@@ -7,11 +7,9 @@ using ESFramework.Server.FrameworkCore;
 
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Server;
-using g1lNbqJcVgy566bOe8;
-using XOC8O1CtPxV4wVIECm7;
-using xKGAhcX4b2r7GMSaHsF;
-using ZHELOW0thsdTlr4jg3;
-using VBh4EQgdZ4Ghevku7Tb;
+using MessageSerialization;
+using Messages;
+using Contracts;
 
 namespace BasicMessageServer
 {

@@ -30,6 +30,15 @@ namespace ESPlus.Application.Basic
 
         public abstract int BeingKickedOutNotify { get; }
 
+        public abstract int HeartBeat { get; }
+        public abstract int GetMyIPE { get; }
+        public abstract int GetUserIPE { get; }
+        public abstract int GetAllOnlineUsers { get; }
+        public abstract int QueryOnline { get; }
+        public abstract int QueryOnlines { get; }
+        public abstract int Logon { get; }
+        public abstract int KickOut { get; }
+
         /// <summary>
         /// 判断当前对象中是否已经初始化为适应某种Room的消息
         /// </summary>       
@@ -41,7 +50,15 @@ namespace ESPlus.Application.Basic
                 messageType == this.PingByP2PChannel ||
                 messageType == this.PingAck||
                 messageType == this.BeingPushedOutNotify ||
-                messageType == this.BeingKickedOutNotify;
+                messageType == this.BeingKickedOutNotify ||
+                messageType == this.HeartBeat ||
+                messageType == this.GetMyIPE ||
+                messageType == this.GetUserIPE ||
+                messageType == this.GetAllOnlineUsers ||
+                messageType == this.QueryOnline ||
+                messageType == this.QueryOnlines ||
+                messageType == this.Logon ||
+                messageType == this.KickOut;
         }
     }
 }

@@ -12,5 +12,13 @@ namespace ESPlus.Rooms.Basic
         public override int PingAck { get { return 1003; } }
         public override int BeingPushedOutNotify { get { return 1004; } }
         public override int BeingKickedOutNotify { get { return 1005; } }
+        public override int HeartBeat { get { return 1006; } }
+        public override int GetMyIPE { get { return 1007; } }
+        public override int GetUserIPE { get { return 1008; } }
+        public override int GetAllOnlineUsers { get { return 1009; } }
+        public override int QueryOnline { get { return 1010; } }
+        public override int QueryOnlines { get { return 1011; } }
+        public override int Logon { get { return 1012; } }
+        public override int KickOut { get { return 1013; } }
     }
 }

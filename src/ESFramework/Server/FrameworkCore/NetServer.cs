@@ -1,0 +1,125 @@
+using System;
+using System.Net;
+using App.Processing.Selection;
+using BasicMessageServer;
+using ChannelClient2;
+using ESPlus.Application.Basic;
+using ESPlus.Application.Basic.Server;
+using ESPlus.Rooms.Basic;
+using ESFramework.Server.UserManagement;
+using GroupMessaging;
+using MessageContracts;
+using Messages;
+using PlatformUserManagement;
+using StreamSerialization;
+
+namespace ESFramework.Server.FrameworkCore
+{
+    /// <summary>
+    /// 服务端：创建UDP引擎、消息格式、用户管理器与各处理器，并把它们连接起来。
+    /// Each message goes to the processor that takes its type, whose reply goes back to the
+    /// sender; one that no processor takes, addressed to another online user, is relayed.
+    /// </summary>
+    internal class NetServer : IDisposable
+    {
+        /// <summary>
+        /// The largest UDP payload; the parser refuses longer frames.
+        /// </summary>
+        public const int MaxDatagramSize = 65507;
+
+        private BusyAwareUdpClient engine = new BusyAwareUdpClient();
+        private StreamMessageContract messageHelper = new StreamMessageContract();
+        private UserManager userManager = new UserManager();
+        private MessageChannel messageChannel;
+        private BasicServerController basicController = new BasicServerController();
+        private ProcesserSelector processerSelector;
+
+        /// <summary>
+        /// Binds to ipAddress (null: any) and port (0: any free one) and starts receiving.
+        /// </summary>
+        public NetServer(IPAddress ipAddress, int port)
+        {
+            this.engine.IPAddress = ipAddress;
+            this.engine.ListenPort = port;
+            this.engine.MessageParser = new MessageFrameParser(this.messageHelper, MaxDatagramSize, "");
+            this.messageChannel = new MessageChannel(this.engine, this.userManager);
+            PlatformUserManagerAdapter platformUserManager = new PlatformUserManagerAdapter(this.userManager);
+
+            this.basicController.SetMessageTypeRoom(new DefaultBasicMessageTypeRoom());
+            this.basicController.SetUserManager(this.userManager);
+            this.basicController.SetMessageBuilder(this.messageHelper);
+            this.basicController.SetMessageChannel(this.messageChannel);
+            this.basicController.SetPlatformUserManager(platformUserManager);
+            this.basicController.SubscribeUserEvents();
+            this.basicController.UserLoggedOn += this.userManager.AddUser;
+
+            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController });
+            this.engine.MessageReceived += this.OnMessageReceived;
+            this.engine.Start();
+        }
+
+        public int Port
+        {
+            get { return this.engine.Port; }
+        }
+
+        public BusyAwareUdpClient Engine
+        {
+            get { return this.engine; }
+        }
+
+        public IBasicController BasicController
+        {
+            get { return this.basicController; }
+        }
+
+        public IUserManager UserManager
+        {
+            get { return this.userManager; }
+        }
+
+        public RelogonMode RelogonMode
+        {
+            get { return this.userManager.RelogonMode; }
+            set { this.userManager.RelogonMode = value; }
+        }
+
+        public void SetBasicHandler(IBasicHandler basicHandler)
+        {
+            this.basicController.SetBasicHandler(basicHandler);
+        }
+
+        /// <summary>
+        /// Null, empty or the server's own ID all address the server.
+        /// </summary>
+        public static bool IsServerUser(string userID)
+        {
+            return string.IsNullOrEmpty(userID) || userID == MessageFormatterBase.DefaultDestID;
+        }
+
+        private void OnMessageReceived(Message message)
+        {
+            IMessageProcessor processor = this.processerSelector.FindProcesser(message.Header.MessageType);
+            if (processor != null)
+            {
+                Message reply = processor.ProcessMessage(message);
+                if (reply != null)
+                {
+                    this.engine.SendMessage(reply, message.SourceAddress);
+                }
+
+                return;
+            }
+
+            if (!IsServerUser(message.Header.DestUserID))
+            {
+                this.messageChannel.PostMessage(message, ActionTypeOnChannelIsBusy.Continue);
+            }
+        }
+
+        public void Dispose()
+        {
+            this.engine.Dispose();
+        }
+    }
+}
