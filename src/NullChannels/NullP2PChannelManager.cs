@@ -1,5 +1,6 @@
 using ESFramework;
 using NullChannels;
+using Messages;
 
 namespace NullChannels
 {
@@ -7,13 +8,13 @@ namespace NullChannels
     /// Provides an adapter whose members do nothing and report no channel.
     /// </summary>
     internal class NullP2PChannelManager
-        : MxbyOUXB466VQk1Nd1O.IChannelEventSink
+        : IChannelEventSink
     {
         #region im channel members
         /// <summary>
         /// Always reports failure without sending, whatever the busy-channel action.
         /// </summary>
-        public bool SendMessage(string text, ZHELOW0thsdTlr4jg3.Message message, bool flag, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
+        public bool SendMessage(string text, Message message, bool flag, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
         {
             return false;
         }

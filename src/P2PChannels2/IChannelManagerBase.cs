@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ESBasic;
-using MxbyOUXB466VQk1Nd1O;
 using ESPlus.Application.P2PSession;
 using ESPlus.Application.P2PSession.Passive;
 

@@ -1,6 +1,10 @@
 using System;
 using ESPlus.Application.Basic;
 using App.Basic.Outbound;
+using Contracts;
+using MessageHeaders;
+using Messages;
+using MessageSerialization;
 
 namespace RoomMessaging
 {
@@ -65,7 +69,7 @@ namespace RoomMessaging
                 Message ack = this.messageFactory.CreateMessage<EmptyContract>(header, null);
                 // The reply is sent with Continue when the channel is busy, so a heartbeat reply
                 // does not stop for a busy channel.
-                this.channel.SendMessage(ack, true, ESFramework.ActionTypeOnChannelIsBusy.Continue);
+                this.channel.Send(ack, true, ESFramework.ActionTypeOnChannelIsBusy.Continue);
                 // Every branch returns null, so none of these built-in messages is ever passed on
                 // to the application.
                 return null;

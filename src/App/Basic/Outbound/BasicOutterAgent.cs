@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using ESBasic;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Passive;
+using Contracts;
+using Messages;
+using MessageSerialization;
 
 namespace App.Basic.Outbound
 {

@@ -1,0 +1,107 @@
+using System;
+using System.Net;
+using App.Basic.Outbound;
+using App.Processing.Selection;
+using ChannelClient2;
+using ESBasic;
+using ESFramework.Server.FrameworkCore;
+using ESPlus.Application.Basic;
+using ESPlus.Application.Basic.Passive;
+using ESPlus.Rooms.Basic;
+using GroupMessaging;
+using Messages;
+using MessageSerialization;
+using RoomMessaging;
+using StreamSerialization;
+
+/// <summary>
+/// 客户端：创建UDP引擎、消息格式、会话与各处理器，并把它们连接起来。
+/// An incoming message goes first to the session's ResponseManager (a reply someone waits for),
+/// else to its processor; what no processor takes, or what a processor returns, is raised to the
+/// application through MessageReceived.
+/// </summary>
+internal class ChannelHost : IDisposable
+{
+    private BusyAwareUdpClient engine = new BusyAwareUdpClient();
+    private StreamMessageContract messageHelper = new StreamMessageContract();
+    private ChannelSession channelSession;
+    private BasicOutterAgent basicOutter = new BasicOutterAgent();
+    private ProcesserSelector processerSelector;
+    private string userID;
+
+    /// <summary>
+    /// Messages for the application, raised on the receive thread.
+    /// </summary>
+    public event CbGeneric<Message> MessageReceived;
+
+    public ChannelHost(string userID, IPEndPoint serverAddress)
+    {
+        this.userID = userID;
+        // A server on loopback is reached only from loopback.
+        this.engine.IPAddress = IPAddress.IsLoopback(serverAddress.Address) ? serverAddress.Address : null;
+        this.engine.MessageParser = new MessageFrameParser(this.messageHelper, NetServer.MaxDatagramSize, "");
+        this.channelSession = new ChannelSession(this.engine, serverAddress);
+        BasicMessageTypeRoom basicRoom = new DefaultBasicMessageTypeRoom();
+
+        this.basicOutter.SetUserId(userID);
+        this.basicOutter.SetMessageType(basicRoom);
+        this.basicOutter.SetRequestDispatcher(this.messageHelper);
+        this.basicOutter.SetChannelSession(this.channelSession);
+        this.basicOutter.SetChannel(this);
+
+        RoomMessageProcessor roomProcessor = new RoomMessageProcessor();
+        roomProcessor.SetMessageTypes(basicRoom);
+        roomProcessor.SetMessageFactory(this.messageHelper);
+        roomProcessor.SetChannel(this.channelSession);
+        roomProcessor.SetRoomEventListener(this.basicOutter);
+
+        this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { roomProcessor });
+        this.engine.MessageReceived += this.OnMessageReceived;
+        this.engine.Start();
+    }
+
+    public string UserID
+    {
+        get { return this.userID; }
+    }
+
+    public IBasicOutter BasicOutter
+    {
+        get { return this.basicOutter; }
+    }
+
+    public ChannelSession ChannelSession
+    {
+        get { return this.channelSession; }
+    }
+
+    public MessageHelper MessageHelper
+    {
+        get { return this.messageHelper; }
+    }
+
+    public BusyAwareUdpClient Engine
+    {
+        get { return this.engine; }
+    }
+
+    private void OnMessageReceived(Message message)
+    {
+        if (this.channelSession.ResponseManager.Accept(message))
+        {
+            return;
+        }
+
+        IMessageProcessor processor = this.processerSelector.FindProcesser(message.Header.MessageType);
+        Message forApplication = processor == null ? message : processor.ProcessMessage(message);
+        if (forApplication != null && this.MessageReceived != null)
+        {
+            this.MessageReceived(forApplication);
+        }
+    }
+
+    public void Dispose()
+    {
+        this.engine.Dispose();
+    }
+}
