@@ -3,6 +3,8 @@ using System.Net;
 using System.Threading;
 using ESFramework.Server.FrameworkCore;
 using ESPlus.Application.Basic.Passive;
+using ESPlus.Application.P2PSession;
+using Messages;
 
 /// <summary>
 /// Starts a server on 127.0.0.1 (port from the command line, else a free one), logs two clients
@@ -27,6 +29,11 @@ internal static class Program
         Console.WriteLine("bob's address: " + alice.GetUserIPE("bob"));
         Console.WriteLine("online users: " + string.Join(", ", alice.GetAllOnlineUsers()));
         Console.WriteLine("is bob online: " + alice.IsUserOnline("bob"));
+
+        P2PSessionMessageTypeRoom p2pRoom = new P2PSessionMessageTypeRoom();
+        Message portRequest = aliceHost.MessageHelper.CreateMessage("alice", p2pRoom.GetMyPublicUdpPort);
+        Message portReply = aliceHost.ChannelSession.QueryResponse(portRequest, p2pRoom.GetMyPublicUdpPort);
+        Console.WriteLine("my public UDP port: " + aliceHost.MessageHelper.DeserializeBody<ResPublicUdpPortContract>(portReply).Port);
 
         ManualResetEventSlim kicked = new ManualResetEventSlim();
         bob.BeingKickedOut += kicked.Set;

@@ -1,9 +1,10 @@
 using System;
 using System.Net;
-using ESBasic.Loggers;
 using ESPlus.Application.P2PSession;
-using ESPlus.FileTransceiver;
 using ESFramework;
+using MessageHeaders;
+using Messages;
+using MessageSerialization;
 
 internal class P2PMessageHandler : IMessageProcessor
 {
@@ -50,7 +51,7 @@ internal class P2PMessageHandler : IMessageProcessor
 			ReqUserDataContract reqUserDataContract = this.messageHelper.DeserializeBody<ReqUserDataContract>(message);
 			ESFramework.Server.UserManagement.UserData userData = this.platformUserManager.GetUserData(reqUserDataContract.FriendID);
 			GroupResponseHeader identifier = this.messageHelper.CreateResponseHeader(message.Header);
-			return this.messageHelper.CreateMessage<ResUserDataContract>(identifier, (userData == null) ? null : new ResUserDataContract(reqUserDataContract.FriendID, userData.P2PAddress));
+			return this.messageHelper.CreateMessage<ResUserDataContract>(identifier, (userData == null) ? null : new ResUserDataContract(reqUserDataContract.FriendID, userData.PublicAddr));
 		}
 		if (message.Header.MessageType == this.messageTypeRoom.InviteTcpP2P)
 		{

@@ -5,6 +5,7 @@ using BasicMessageServer;
 using ChannelClient2;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Server;
+using ESPlus.Application.P2PSession;
 using ESPlus.Rooms.Basic;
 using ESFramework.Server.UserManagement;
 using GroupMessaging;
@@ -53,7 +54,14 @@ namespace ESFramework.Server.FrameworkCore
             this.basicController.SubscribeUserEvents();
             this.basicController.UserLoggedOn += this.userManager.AddUser;
 
-            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController });
+            P2PMessageHandler p2pHandler = new P2PMessageHandler();
+            p2pHandler.SetMessageHelper(this.messageHelper);
+            p2pHandler.SetMessageTypeRoom(new P2PSessionMessageTypeRoom());
+            p2pHandler.SetMessageSender(this.messageChannel);
+            p2pHandler.SetUserManager(this.userManager);
+            p2pHandler.SetPlatformUserManager(platformUserManager);
+
+            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController, p2pHandler });
             this.engine.MessageReceived += this.OnMessageReceived;
             this.engine.Start();
         }
