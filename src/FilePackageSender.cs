@@ -1,5 +1,6 @@
-using ESBasic.Loggers;
+using Messages;
 using ESFramework;
+using MessageSerialization;
 
 internal class FilePackageSender : TransferChannel
 {

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using ESBasic;
 using ESPlus.FileTransceiver;
-using ESBasic.ObjectManagement;
 using ESBasic.ObjectManagement.Managers;
 using ESBasic.Loggers;
-using ESBasic.Security;
 
-using ESPlus.Serialization;
-using ESPlus.Rapid;
-using ESPlus.Application.Basic;
+using MessageSerialization;
 
 namespace FileTransceiverApp
 {

@@ -1,0 +1,20 @@
+namespace ESBasic.Loggers
+{
+    /// <summary>
+    /// 日志记录器。
+    /// </summary>
+    internal interface IAgileLogger
+    {
+        void LogWithTime(string msg);
+    }
+
+    /// <summary>
+    /// Writes nothing.
+    /// </summary>
+    internal class EmptyAgileLogger : IAgileLogger
+    {
+        public void LogWithTime(string msg)
+        {
+        }
+    }
+}
