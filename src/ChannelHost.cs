@@ -8,6 +8,7 @@ using ESFramework.Server.FrameworkCore;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Passive;
 using ESPlus.Rooms.Basic;
+using FileTransceiverApp;
 using GroupMessaging;
 using Messages;
 using MessageSerialization;
@@ -27,6 +28,7 @@ internal class ChannelHost : IDisposable
     private ChannelSession channelSession;
     private BasicOutterAgent basicOutter = new BasicOutterAgent();
     private ProcesserSelector processerSelector;
+    private FileTransferManager fileTransferManager = new FileTransferManager();
     private string userID;
 
     /// <summary>
@@ -55,6 +57,10 @@ internal class ChannelHost : IDisposable
         roomProcessor.SetChannel(this.channelSession);
         roomProcessor.SetRoomEventListener(this.basicOutter);
 
+        this.fileTransferManager.SetTransferSettings(this.channelSession);
+        this.fileTransferManager.SetMessageHelper(this.messageHelper);
+        this.fileTransferManager.Initialize(userID, NetServer.FilePackageMessageType);
+
         this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { roomProcessor });
         this.engine.MessageReceived += this.OnMessageReceived;
         this.engine.Start();
@@ -80,6 +86,14 @@ internal class ChannelHost : IDisposable
         get { return this.messageHelper; }
     }
 
+    /// <summary>
+    /// Sends files to other users; their packages reach them through MessageReceived.
+    /// </summary>
+    public FileTransferManager FileTransferManager
+    {
+        get { return this.fileTransferManager; }
+    }
+
     public BusyAwareUdpClient Engine
     {
         get { return this.engine; }
@@ -100,8 +114,12 @@ internal class ChannelHost : IDisposable
         }
     }
 
+    /// <summary>
+    /// Disrupts this side's file projects as SelfOffline, then closes the engine.
+    /// </summary>
     public void Dispose()
     {
+        this.fileTransferManager.DisruptOnSelfOffline();
         this.engine.Dispose();
     }
 }

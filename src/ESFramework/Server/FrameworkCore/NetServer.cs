@@ -7,6 +7,7 @@ using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Server;
 using ESPlus.Rooms.Basic;
 using ESFramework.Server.UserManagement;
+using FileTransceiverApp;
 using GroupMessaging;
 using MessageContracts;
 using Messages;
@@ -27,12 +28,18 @@ namespace ESFramework.Server.FrameworkCore
         /// </summary>
         public const int MaxDatagramSize = 65507;
 
+        /// <summary>
+        /// The message type of file packages, distinct from every room's types.
+        /// </summary>
+        public const int FilePackageMessageType = 1301;
+
         private BusyAwareUdpClient engine = new BusyAwareUdpClient();
         private StreamMessageContract messageHelper = new StreamMessageContract();
         private UserManager userManager = new UserManager();
         private MessageChannel messageChannel;
         private BasicServerController basicController = new BasicServerController();
         private ProcesserSelector processerSelector;
+        private FileTransferManager fileTransferManager = new FileTransferManager();
 
         /// <summary>
         /// Binds to ipAddress (null: any) and port (0: any free one) and starts receiving.
@@ -52,6 +59,10 @@ namespace ESFramework.Server.FrameworkCore
             this.basicController.SetPlatformUserManager(platformUserManager);
             this.basicController.SubscribeUserEvents();
             this.basicController.UserLoggedOn += this.userManager.AddUser;
+
+            this.fileTransferManager.SetFileSource(this.messageChannel);
+            this.fileTransferManager.SetMessageHelper(this.messageHelper);
+            this.fileTransferManager.Initialize(MessageFormatterBase.DefaultDestID, FilePackageMessageType);
 
             this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController });
             this.engine.MessageReceived += this.OnMessageReceived;
@@ -76,6 +87,14 @@ namespace ESFramework.Server.FrameworkCore
         public IUserManager UserManager
         {
             get { return this.userManager; }
+        }
+
+        /// <summary>
+        /// Sends files from the server through the message channel.
+        /// </summary>
+        public FileTransferManager FileTransferManager
+        {
+            get { return this.fileTransferManager; }
         }
 
         public RelogonMode RelogonMode
@@ -119,6 +138,7 @@ namespace ESFramework.Server.FrameworkCore
 
         public void Dispose()
         {
+            this.fileTransferManager.DisruptOnSelfOffline();
             this.engine.Dispose();
         }
     }
