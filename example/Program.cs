@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Threading;
 using ESFramework.Server.FrameworkCore;
 using ESPlus.Application.Basic.Passive;
+using ESPlus.FileTransceiver;
 
 /// <summary>
 /// Starts a server on 127.0.0.1 (port from the command line, else a free one), logs two clients
@@ -27,6 +29,15 @@ internal static class Program
         Console.WriteLine("bob's address: " + alice.GetUserIPE("bob"));
         Console.WriteLine("online users: " + string.Join(", ", alice.GetAllOnlineUsers()));
         Console.WriteLine("is bob online: " + alice.IsUserOnline("bob"));
+
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "hello bob");
+        ManualResetEventSlim arrived = new ManualResetEventSlim();
+        bobHost.MessageReceived += m => { if (m.Header.MessageType == NetServer.FilePackageMessageType && bobHost.MessageHelper.DeserializeBody<FilePackage>(m).IsLast) arrived.Set(); };
+        aliceHost.FileTransferManager.CreateProject("bob", file, false, 9, DateTime.Now, "hello", null, null);
+        aliceHost.FileTransferManager.StartTransfer("hello", 0, null, 0);
+        Console.WriteLine("file arrived at bob: " + arrived.Wait(5000));
+        File.Delete(file);
 
         ManualResetEventSlim kicked = new ManualResetEventSlim();
         bob.BeingKickedOut += kicked.Set;
