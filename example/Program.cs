@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Threading;
 using ESFramework.Server.FrameworkCore;
 using ESPlus.Application.Basic.Passive;
 using ESPlus.Application.P2PSession;
 using Messages;
+using ESPlus.FileTransceiver;
 
 /// <summary>
 /// Starts a server on 127.0.0.1 (port from the command line, else a free one), logs two clients
@@ -34,6 +36,15 @@ internal static class Program
         Message portRequest = aliceHost.MessageHelper.CreateMessage("alice", p2pRoom.GetMyPublicUdpPort);
         Message portReply = aliceHost.ChannelSession.QueryResponse(portRequest, p2pRoom.GetMyPublicUdpPort);
         Console.WriteLine("my public UDP port: " + aliceHost.MessageHelper.DeserializeBody<ResPublicUdpPortContract>(portReply).Port);
+
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "hello bob");
+        ManualResetEventSlim arrived = new ManualResetEventSlim();
+        bobHost.MessageReceived += m => { if (m.Header.MessageType == NetServer.FilePackageMessageType && bobHost.MessageHelper.DeserializeBody<FilePackage>(m).IsLast) arrived.Set(); };
+        aliceHost.FileTransferManager.CreateProject("bob", file, false, 9, DateTime.Now, "hello", null, null);
+        aliceHost.FileTransferManager.StartTransfer("hello", 0, null, 0);
+        Console.WriteLine("file arrived at bob: " + arrived.Wait(5000));
+        File.Delete(file);
 
         ManualResetEventSlim kicked = new ManualResetEventSlim();
         bob.BeingKickedOut += kicked.Set;

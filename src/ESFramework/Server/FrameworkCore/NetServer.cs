@@ -8,6 +8,7 @@ using ESPlus.Application.Basic.Server;
 using ESPlus.Application.P2PSession;
 using ESPlus.Rooms.Basic;
 using ESFramework.Server.UserManagement;
+using FileTransceiverApp;
 using GroupMessaging;
 using MessageContracts;
 using Messages;
@@ -28,12 +29,18 @@ namespace ESFramework.Server.FrameworkCore
         /// </summary>
         public const int MaxDatagramSize = 65507;
 
+        /// <summary>
+        /// The message type of file packages, distinct from every room's types.
+        /// </summary>
+        public const int FilePackageMessageType = 1301;
+
         private BusyAwareUdpClient engine = new BusyAwareUdpClient();
         private StreamMessageContract messageHelper = new StreamMessageContract();
         private UserManager userManager = new UserManager();
         private MessageChannel messageChannel;
         private BasicServerController basicController = new BasicServerController();
         private ProcesserSelector processerSelector;
+        private FileTransferManager fileTransferManager = new FileTransferManager();
 
         /// <summary>
         /// Binds to ipAddress (null: any) and port (0: any free one) and starts receiving.
@@ -53,6 +60,10 @@ namespace ESFramework.Server.FrameworkCore
             this.basicController.SetPlatformUserManager(platformUserManager);
             this.basicController.SubscribeUserEvents();
             this.basicController.UserLoggedOn += this.userManager.AddUser;
+
+            this.fileTransferManager.SetFileSource(this.messageChannel);
+            this.fileTransferManager.SetMessageHelper(this.messageHelper);
+            this.fileTransferManager.Initialize(MessageFormatterBase.DefaultDestID, FilePackageMessageType);
 
             P2PMessageHandler p2pHandler = new P2PMessageHandler();
             p2pHandler.SetMessageHelper(this.messageHelper);
@@ -84,6 +95,14 @@ namespace ESFramework.Server.FrameworkCore
         public IUserManager UserManager
         {
             get { return this.userManager; }
+        }
+
+        /// <summary>
+        /// Sends files from the server through the message channel.
+        /// </summary>
+        public FileTransferManager FileTransferManager
+        {
+            get { return this.fileTransferManager; }
         }
 
         public RelogonMode RelogonMode
@@ -127,6 +146,7 @@ namespace ESFramework.Server.FrameworkCore
 
         public void Dispose()
         {
+            this.fileTransferManager.DisruptOnSelfOffline();
             this.engine.Dispose();
         }
     }
