@@ -1,7 +1,7 @@
 using ESPlus.Application.Group;
 using ESPlus.Application.P2PSession.Passive;
-using ESPlus.Application.Group.Passive;
-using ZHELOW0thsdTlr4jg3;
+using MessageSerialization;
+using Messages;
 
 namespace GroupClient
 {
@@ -11,9 +11,9 @@ namespace GroupClient
     internal class GroupClient2 : IGroupOutter
     {
         private GroupMessageTypeRoom messageTypeRoom;
-        private XOC8O1CtPxV4wVIECm7.MessageHelper messageHelper = null;
-        private GhIbnsX2DwRrKnbwiGo.ChannelSession channelSession = null;
-        private jdmCRHX0EPeRPtlBrxV.ChannelHost channelHost;
+        private MessageHelper messageHelper = null;
+        private ChannelSession channelSession = null;
+        private ChannelHost channelHost;
         private IP2PController p2pController = new EmptyP2PController();
         private bool appServerIdSet = false;
         private string appServerId = "";
@@ -28,12 +28,12 @@ namespace GroupClient
             this.messageTypeRoom = typeRoom;
         }
 
-        public void SetContractHost(XOC8O1CtPxV4wVIECm7.MessageHelper helper)
+        public void SetContractHost(MessageHelper helper)
         {
             this.messageHelper = helper;
         }
 
-        public void SetMessageSender(GhIbnsX2DwRrKnbwiGo.ChannelSession session)
+        public void SetMessageSender(ChannelSession session)
         {
             this.channelSession = session;
         }
@@ -45,7 +45,7 @@ namespace GroupClient
             p2pController = iP2PController == null ? new EmptyP2PController() : iP2PController;
         }
 
-        public void SetMessageCodec(jdmCRHX0EPeRPtlBrxV.ChannelHost host)
+        public void SetMessageCodec(ChannelHost host)
         {
             this.channelHost = host;
         }
@@ -95,9 +95,9 @@ namespace GroupClient
         /// </summary>
         public Groupmates GetGroupMembers(string groupID)
         {
-            Message requestMessage = messageHelper.TWQRZnnNHL<GroupContract>(appServerId, messageTypeRoom.GetGroupMembers, new GroupContract(groupID));
-            Message responseMessage = channelSession.dYgGQWv050(requestMessage, messageTypeRoom.GetGroupMembers);
-            return messageHelper.vnRcoO40m6<GroupmatesContract>(responseMessage);
+            Message requestMessage = messageHelper.CreateMessage<GroupContract>(appServerId, messageTypeRoom.GetGroupMembers, new GroupContract(groupID));
+            Message responseMessage = channelSession.QueryResponse(requestMessage, messageTypeRoom.GetGroupMembers);
+            return messageHelper.DeserializeBody<GroupmatesContract>(responseMessage);
 
         }
 
@@ -108,8 +108,8 @@ namespace GroupClient
         public void Broadcast(string text, int infoType, byte[] info, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
         {
             BroadcastContract broadcastContract = new BroadcastContract(text, infoType, info,actionTypeOnChannelIsBusy);
-            Message requestMessage = messageHelper.TWQRZnnNHL<BroadcastContract>(appServerId, messageTypeRoom.BroadcastByServer, broadcastContract, text);
-            channelSession.nludOiutdd(requestMessage, true, actionTypeOnChannelIsBusy);
+            Message requestMessage = messageHelper.CreateMessage<BroadcastContract>(appServerId, messageTypeRoom.BroadcastByServer, broadcastContract, text);
+            channelSession.Send(requestMessage, true, actionTypeOnChannelIsBusy);
         }
 
         #endregion
