@@ -1,16 +1,20 @@
 using System;
 using System.Net;
+using System.Threading;
 using App.Processing.Selection;
 using BasicMessageServer;
 using ChannelClient2;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Server;
+using ESPlus.Application.Group;
+using ESPlus.Application.Group.Server;
 using ESPlus.Rooms.Basic;
 using ESFramework.Server.UserManagement;
 using GroupMessaging;
 using MessageContracts;
 using Messages;
 using PlatformUserManagement;
+using Settings;
 using StreamSerialization;
 
 namespace ESFramework.Server.FrameworkCore
@@ -33,6 +37,9 @@ namespace ESFramework.Server.FrameworkCore
         private MessageChannel messageChannel;
         private BasicServerController basicController = new BasicServerController();
         private ProcesserSelector processerSelector;
+        private GroupTable groups = new GroupTable();
+        private Timer offlineTimer;
+        private int heartbeatTimeoutInMSecs = 30000;
 
         /// <summary>
         /// Binds to ipAddress (null: any) and port (0: any free one) and starts receiving.
@@ -53,9 +60,18 @@ namespace ESFramework.Server.FrameworkCore
             this.basicController.SubscribeUserEvents();
             this.basicController.UserLoggedOn += this.userManager.AddUser;
 
-            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController });
+            GroupServerController groupController = new GroupServerController(new GroupMessageTypeRoom(), this.groups, this.userManager, this.messageHelper, this.messageChannel);
+            if (FeatureFlags.AllowGroupmateNotify)
+            {
+                this.basicController.UserLoggedOn += groupController.OnUserLoggedOn;
+                this.userManager.UserOffline += groupController.OnUserOffline;
+            }
+
+            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController, groupController });
             this.engine.MessageReceived += this.OnMessageReceived;
             this.engine.Start();
+            this.offlineTimer = new Timer(this.DropSilentUsers);
+            this.HeartbeatTimeoutInMSecs = this.heartbeatTimeoutInMSecs;
         }
 
         public int Port
@@ -76,6 +92,28 @@ namespace ESFramework.Server.FrameworkCore
         public IUserManager UserManager
         {
             get { return this.userManager; }
+        }
+
+        /// <summary>
+        /// The group membership the group service reads; the application fills it.
+        /// </summary>
+        public GroupTable Groups
+        {
+            get { return this.groups; }
+        }
+
+        /// <summary>
+        /// A user not heard from for this long is taken offline; checked at a quarter of it.
+        /// </summary>
+        public int HeartbeatTimeoutInMSecs
+        {
+            get { return this.heartbeatTimeoutInMSecs; }
+            set
+            {
+                this.heartbeatTimeoutInMSecs = value;
+                int period = Math.Max(1, value / 4);
+                this.offlineTimer.Change(period, period);
+            }
         }
 
         public RelogonMode RelogonMode
@@ -99,6 +137,12 @@ namespace ESFramework.Server.FrameworkCore
 
         private void OnMessageReceived(Message message)
         {
+            UserData sender = this.userManager.GetUserData(this.userManager.GetUserIdByAddress(message.SourceAddress));
+            if (sender != null)
+            {
+                sender.LastHeatTime = DateTime.Now;
+            }
+
             IMessageProcessor processor = this.processerSelector.FindProcesser(message.Header.MessageType);
             if (processor != null)
             {
@@ -117,8 +161,29 @@ namespace ESFramework.Server.FrameworkCore
             }
         }
 
+        private void DropSilentUsers(object state)
+        {
+            DateTime limit = DateTime.Now.AddMilliseconds(-this.heartbeatTimeoutInMSecs);
+            try
+            {
+                foreach (string userID in this.userManager.GetOnlineUserList())
+                {
+                    UserData userData = this.userManager.GetUserData(userID);
+                    if (userData != null && userData.LastHeatTime < limit)
+                    {
+                        this.userManager.RemoveUser(userID);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // A notification that cannot be posted (the server is closing) is lost, as UDP loses it.
+            }
+        }
+
         public void Dispose()
         {
+            this.offlineTimer.Dispose();
             this.engine.Dispose();
         }
     }

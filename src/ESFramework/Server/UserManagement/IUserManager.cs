@@ -17,7 +17,14 @@ namespace ESFramework.Server.UserManagement
         /// </summary>
         event CbGeneric<UserData> SomeOneBeingPushedOut;
 
+        /// <summary>
+        /// Raised with the user's data when RemoveUser takes it offline.
+        /// </summary>
+        event CbGeneric<UserData> UserOffline;
+
         void AddUser(string userID, IPEndPoint address);
+        void RemoveUser(string userID);
+        string GetUserIdByAddress(IPEndPoint address);
         IPEndPoint GetUserAddress(string userID);
         UserData GetUserData(string userID);
         bool IsUserOnLine(string userID);

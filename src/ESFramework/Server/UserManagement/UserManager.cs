@@ -15,6 +15,7 @@ namespace ESFramework.Server.UserManagement
         private object locker = new object();
 
         public event CbGeneric<UserData> SomeOneBeingPushedOut;
+        public event CbGeneric<UserData> UserOffline;
 
         public RelogonMode RelogonMode { get; set; }
 
@@ -53,6 +54,32 @@ namespace ESFramework.Server.UserManagement
             {
                 this.SomeOneBeingPushedOut(pushedOut);
             }
+        }
+
+        /// <summary>
+        /// Takes the user offline; an unknown user is ignored.
+        /// </summary>
+        public void RemoveUser(string userID)
+        {
+            UserData removed;
+            lock (this.locker)
+            {
+                removed = this.GetUserData(userID);
+                if (removed != null)
+                {
+                    this.registry.Remove(userID);
+                }
+            }
+
+            if (removed != null && this.UserOffline != null)
+            {
+                this.UserOffline(removed);
+            }
+        }
+
+        public string GetUserIdByAddress(IPEndPoint address)
+        {
+            return address == null ? null : this.registry.GetUserIdByAddress(address);
         }
 
         public IPEndPoint GetUserAddress(string userID)
