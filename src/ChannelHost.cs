@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Threading;
 using App.Basic.Outbound;
 using App.Processing.Selection;
 using ChannelClient2;
@@ -7,8 +8,11 @@ using ESBasic;
 using ESFramework.Server.FrameworkCore;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Passive;
+using ESPlus.Application.Group;
 using ESPlus.Rooms.Basic;
+using GroupClient;
 using GroupMessaging;
+using MessageContracts;
 using Messages;
 using MessageSerialization;
 using RoomMessaging;
@@ -27,6 +31,9 @@ internal class ChannelHost : IDisposable
     private ChannelSession channelSession;
     private BasicOutterAgent basicOutter = new BasicOutterAgent();
     private ProcesserSelector processerSelector;
+    private GroupClient2 groupClient = new GroupClient2();
+    private Timer heartbeatTimer;
+    private int heartbeatPeriodInMSecs = 10000;
     private string userID;
 
     /// <summary>
@@ -55,9 +62,18 @@ internal class ChannelHost : IDisposable
         roomProcessor.SetChannel(this.channelSession);
         roomProcessor.SetRoomEventListener(this.basicOutter);
 
-        this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { roomProcessor });
+        GroupMessageTypeRoom groupRoom = new GroupMessageTypeRoom();
+        this.groupClient.SetGroupMessageType(groupRoom);
+        this.groupClient.SetContractHost(this.messageHelper);
+        this.groupClient.SetMessageSender(this.channelSession);
+        this.groupClient.SetMessageCodec(this);
+        this.groupClient.SetAppServerId(MessageFormatterBase.DefaultDestID);
+
+        this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { roomProcessor, new GroupMessageProcessor(this.groupClient, groupRoom, this.messageHelper) });
         this.engine.MessageReceived += this.OnMessageReceived;
         this.engine.Start();
+        this.heartbeatTimer = new Timer(this.SendHeartBeat);
+        this.HeartbeatPeriodInMSecs = this.heartbeatPeriodInMSecs;
     }
 
     public string UserID
@@ -68,6 +84,24 @@ internal class ChannelHost : IDisposable
     public IBasicOutter BasicOutter
     {
         get { return this.basicOutter; }
+    }
+
+    public IGroupOutter GroupOutter
+    {
+        get { return this.groupClient; }
+    }
+
+    /// <summary>
+    /// How often a heartbeat goes to the server, so that it keeps this user online.
+    /// </summary>
+    public int HeartbeatPeriodInMSecs
+    {
+        get { return this.heartbeatPeriodInMSecs; }
+        set
+        {
+            this.heartbeatPeriodInMSecs = value;
+            this.heartbeatTimer.Change(value, value);
+        }
     }
 
     public ChannelSession ChannelSession
@@ -100,8 +134,21 @@ internal class ChannelHost : IDisposable
         }
     }
 
+    private void SendHeartBeat(object state)
+    {
+        try
+        {
+            this.basicOutter.SendHeartBeatMessage();
+        }
+        catch (Exception)
+        {
+            // A heartbeat that cannot be sent (the host is closing) is lost, as a datagram is.
+        }
+    }
+
     public void Dispose()
     {
+        this.heartbeatTimer.Dispose();
         this.engine.Dispose();
     }
 }
