@@ -1,11 +1,14 @@
 using System;
 using System.Net;
+using System.Threading;
 using App.Processing.Selection;
 using BasicMessageServer;
 using ChannelClient2;
 using ESPlus.Application.Basic;
 using ESPlus.Application.Basic.Server;
 using ESPlus.Application.P2PSession;
+using ESPlus.Application.Group;
+using ESPlus.Application.Group.Server;
 using ESPlus.Rooms.Basic;
 using ESFramework.Server.UserManagement;
 using FileTransceiverApp;
@@ -13,6 +16,7 @@ using GroupMessaging;
 using MessageContracts;
 using Messages;
 using PlatformUserManagement;
+using Settings;
 using StreamSerialization;
 
 namespace ESFramework.Server.FrameworkCore
@@ -41,6 +45,9 @@ namespace ESFramework.Server.FrameworkCore
         private BasicServerController basicController = new BasicServerController();
         private ProcesserSelector processerSelector;
         private FileTransferManager fileTransferManager = new FileTransferManager();
+        private GroupTable groups = new GroupTable();
+        private Timer offlineTimer;
+        private int heartbeatTimeoutInMSecs = 30000;
 
         /// <summary>
         /// Binds to ipAddress (null: any) and port (0: any free one) and starts receiving.
@@ -64,6 +71,7 @@ namespace ESFramework.Server.FrameworkCore
             this.fileTransferManager.SetFileSource(this.messageChannel);
             this.fileTransferManager.SetMessageHelper(this.messageHelper);
             this.fileTransferManager.Initialize(MessageFormatterBase.DefaultDestID, FilePackageMessageType);
+            this.userManager.UserOffline += userData => this.fileTransferManager.DisruptOnDestOffline(userData.UserID);
 
             P2PMessageHandler p2pHandler = new P2PMessageHandler();
             p2pHandler.SetMessageHelper(this.messageHelper);
@@ -72,9 +80,18 @@ namespace ESFramework.Server.FrameworkCore
             p2pHandler.SetUserManager(this.userManager);
             p2pHandler.SetPlatformUserManager(platformUserManager);
 
-            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController, p2pHandler });
+            GroupServerController groupController = new GroupServerController(new GroupMessageTypeRoom(), this.groups, this.userManager, this.messageHelper, this.messageChannel);
+            if (FeatureFlags.AllowGroupmateNotify)
+            {
+                this.basicController.UserLoggedOn += groupController.OnUserLoggedOn;
+                this.userManager.UserOffline += groupController.OnUserOffline;
+            }
+
+            this.processerSelector = new ProcesserSelector(new IMessageProcessor[] { this.basicController, p2pHandler, groupController });
             this.engine.MessageReceived += this.OnMessageReceived;
             this.engine.Start();
+            this.offlineTimer = new Timer(this.DropSilentUsers);
+            this.HeartbeatTimeoutInMSecs = this.heartbeatTimeoutInMSecs;
         }
 
         public int Port
@@ -105,6 +122,28 @@ namespace ESFramework.Server.FrameworkCore
             get { return this.fileTransferManager; }
         }
 
+        /// <summary>
+        /// The group membership the group service reads; the application fills it.
+        /// </summary>
+        public GroupTable Groups
+        {
+            get { return this.groups; }
+        }
+
+        /// <summary>
+        /// A user not heard from for this long is taken offline; checked at a quarter of it.
+        /// </summary>
+        public int HeartbeatTimeoutInMSecs
+        {
+            get { return this.heartbeatTimeoutInMSecs; }
+            set
+            {
+                this.heartbeatTimeoutInMSecs = value;
+                int period = Math.Max(1, value / 4);
+                this.offlineTimer.Change(period, period);
+            }
+        }
+
         public RelogonMode RelogonMode
         {
             get { return this.userManager.RelogonMode; }
@@ -126,6 +165,12 @@ namespace ESFramework.Server.FrameworkCore
 
         private void OnMessageReceived(Message message)
         {
+            UserData sender = this.userManager.GetUserData(this.userManager.GetUserIdByAddress(message.SourceAddress));
+            if (sender != null)
+            {
+                sender.LastHeatTime = DateTime.Now;
+            }
+
             IMessageProcessor processor = this.processerSelector.FindProcesser(message.Header.MessageType);
             if (processor != null)
             {
@@ -144,9 +189,30 @@ namespace ESFramework.Server.FrameworkCore
             }
         }
 
+        private void DropSilentUsers(object state)
+        {
+            DateTime limit = DateTime.Now.AddMilliseconds(-this.heartbeatTimeoutInMSecs);
+            try
+            {
+                foreach (string userID in this.userManager.GetOnlineUserList())
+                {
+                    UserData userData = this.userManager.GetUserData(userID);
+                    if (userData != null && userData.LastHeatTime < limit)
+                    {
+                        this.userManager.RemoveUser(userID);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // A notification that cannot be posted (the server is closing) is lost, as UDP loses it.
+            }
+        }
+
         public void Dispose()
         {
             this.fileTransferManager.DisruptOnSelfOffline();
+            this.offlineTimer.Dispose();
             this.engine.Dispose();
         }
     }
