@@ -1,3 +1,4 @@
+// Stand-in: hidden strings are not decoded.
 /// <summary>
 /// Hidden strings are not decoded here: the argument is returned unchanged.
 /// </summary>

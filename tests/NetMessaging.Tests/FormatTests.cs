@@ -100,6 +100,12 @@ public class FormatTests
         registry.Remove("alice");
         Assert.Null(registry.GetUserIdByAddress(From));
         Assert.Null(registry.GetUser("alice"));
+
+        UserManager users = new UserManager();
+        users.AddUser("alice", From);
+        PlatformUserManagement.PlatformUserManagerAdapter platform = new PlatformUserManagement.PlatformUserManagerAdapter(users);
+        Assert.Equal(new[] { "alice", "alice" }, platform.SelectOnlineUserFrom(new[] { "alice", "bob", "alice" }));
+        Assert.Empty(platform.SelectOnlineUserFrom(null));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+// Stand-in: the helper library's type, written here from what this repository's callers need.
 namespace ESBasic.Loggers
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in: the helper library's type, written here from what this repository's callers need.
 using System.Collections.Generic;
 
 namespace ESBasic.ObjectManagement.Managers

@@ -1,3 +1,4 @@
+// Stand-in: the framework's texts are hidden and not written here.
 namespace ESPlus.Application.Basic
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Stand-in: there is no P2P channel module here; this type only lets its interfaces compile.
 namespace ESPlus.Application.P2PSession.Passive
 {
     /// <summary>
