@@ -199,7 +199,7 @@ namespace ESFramework.Server.FrameworkCore
                     UserData userData = this.userManager.GetUserData(userID);
                     if (userData != null && userData.LastHeatTime < limit)
                     {
-                        this.userManager.RemoveUser(userID);
+                        this.userManager.RemoveUser(userData);
                     }
                 }
             }

@@ -23,7 +23,7 @@ namespace ESFramework.Server.UserManagement
         event CbGeneric<UserData> UserOffline;
 
         void AddUser(string userID, IPEndPoint address);
-        void RemoveUser(string userID);
+        void RemoveUser(UserData userData);
         string GetUserIdByAddress(IPEndPoint address);
         IPEndPoint GetUserAddress(string userID);
         UserData GetUserData(string userID);

@@ -57,17 +57,18 @@ namespace ESFramework.Server.UserManagement
         }
 
         /// <summary>
-        /// Takes the user offline; an unknown user is ignored.
+        /// Takes this session of the user offline; ignored when the user is no longer online in
+        /// it, as after a logon again since the caller read it.
         /// </summary>
-        public void RemoveUser(string userID)
+        public void RemoveUser(UserData userData)
         {
             UserData removed;
             lock (this.locker)
             {
-                removed = this.GetUserData(userID);
+                removed = this.GetUserData(userData.UserID) == userData ? userData : null;
                 if (removed != null)
                 {
-                    this.registry.Remove(userID);
+                    this.registry.Remove(userData.UserID);
                 }
             }
 
