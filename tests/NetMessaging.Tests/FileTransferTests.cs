@@ -98,15 +98,18 @@ public class FileTransferTests : IDisposable
     public void FileArrivesWholeAndResumedSendStartsAtOffset()
     {
         FileTransferManager alice = this.AliceToBob();
-        string path = this.Write("f.bin", 3500);
-        this.Start(alice, "p1", path, false, 0);
+        string path = this.Write("f.bin", 1000000);
+        alice.CreateProject("bob", path, false, 0, DateTime.Now, "p1", null, null); // default parameters: 4 KB packages
+        alice.StartTransfer("p1", 0, null, 0);
         Assert.Equal(File.ReadAllBytes(path), this.TakeFile("f.bin", 0));
-        Assert.Equal(new[] { "started p1", "progress p1 1000/3500", "progress p1 2000/3500", "progress p1 3000/3500", "progress p1 3500/3500", "completed p1" }, this.TakeLogUntil("completed p1"));
+        List<string> lines = this.TakeLogUntil("completed p1");
+        Assert.Equal(new[] { "started p1", "progress p1 4096/1000000" }, lines.Take(2));
+        Assert.Equal(new[] { "progress p1 1000000/1000000", "completed p1" }, lines.Skip(lines.Count - 2));
         Assert.Null(alice.FindProject("p1"));
 
-        this.Start(alice, "p2", path, false, 3000);
-        Assert.Equal(File.ReadAllBytes(path).Skip(3000), this.TakeFile("f.bin", 3000));
-        Assert.Equal(new[] { "resumed p2", "progress p2 3500/3500", "completed p2" }, this.TakeLogUntil("completed p2"));
+        this.Start(alice, "p2", path, false, 998500);
+        Assert.Equal(File.ReadAllBytes(path).Skip(998500), this.TakeFile("f.bin", 998500));
+        Assert.Equal(new[] { "resumed p2", "progress p2 999500/1000000", "progress p2 1000000/1000000", "completed p2" }, this.TakeLogUntil("completed p2"));
     }
 
     [Fact]

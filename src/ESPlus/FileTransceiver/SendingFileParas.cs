@@ -25,13 +25,14 @@ namespace ESPlus.FileTransceiver
     }
 
     /// <summary>
-    /// The same parameters for every accepter: 4 KB packages, no wait between them.
+    /// The same parameters for every accepter: 4 KB packages, 1 ms between them, so that the
+    /// datagrams relayed through the server do not overrun the receiving sockets.
     /// </summary>
     internal class DefaultSendingParasProvider : IFileParasProvider
     {
         public SendingFileParas GetSendingParas(string accepterID)
         {
-            return new SendingFileParas(4096, 0);
+            return new SendingFileParas(4096, 1);
         }
     }
 }
