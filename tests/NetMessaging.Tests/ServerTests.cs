@@ -158,7 +158,8 @@ public class ServerTests : IDisposable
         using Peer peer = new Peer(this.server.Port);
         IPEndPoint serverAddress = new IPEndPoint(IPAddress.Loopback, this.server.Port);
         peer.Engine.EnhancedUdpClient = new ESFramework.Engine.Udp.EnhancedP2P.EnhancedUdpClient(new NoNetwork());
-        while (!peer.Engine.ChannelIsBusy(serverAddress))
+        ulong sent = 0;
+        for (; !peer.Engine.ChannelIsBusy(serverAddress); sent++)
         {
             peer.Engine.EnhancedUdpClient.SendPayload(serverAddress, new byte[1]);
         }
@@ -167,5 +168,10 @@ public class ServerTests : IDisposable
         Assert.True(peer.Engine.SendMessageToClient(serverAddress, peer.Helper.CreateMessage("a", this.room.PingByServer), ActionTypeOnChannelIsBusy.Continue));
         Assert.NotNull(peer.Next(this.room.PingAck));
         Assert.Null(peer.Next(this.room.PingAck, 300));
+
+        peer.Engine.EnhancedUdpClient.GetTransport(serverAddress).ProcessAcks(0, sent, new[] { sent + 1 }, true); // all delivered
+        Assert.False(peer.Engine.ChannelIsBusy(serverAddress));
+        Assert.True(peer.Engine.SendMessageToClient(serverAddress, peer.Helper.CreateMessage("a", this.room.PingByServer), ActionTypeOnChannelIsBusy.Discard));
+        Assert.NotNull(peer.Next(this.room.PingAck));
     }
 }

@@ -44,6 +44,19 @@ namespace ESFramework.Engine.Udp.EnhancedP2P
         }
 
         /// <summary>
+        /// dest's transport, to hand it dest's acks and run its resend timer; null when nothing
+        /// was sent there yet.
+        /// </summary>
+        public ITransport GetTransport(IPEndPoint dest)
+        {
+            lock (this.transports)
+            {
+                ITransport transport;
+                return this.transports.TryGetValue(dest, out transport) ? transport : null;
+            }
+        }
+
+        /// <summary>
         /// True when dest's window is full; false for a destination with no transport.
         /// </summary>
         public bool ChannelIsBusy(IPEndPoint dest)
