@@ -69,15 +69,14 @@ namespace ClientResponses
         /// </summary>
         public Message PickupResponse(int messageType, int messageID)
         {
-            this.Expect(messageType, messageID);
             string key = GetKey(messageType, messageID);
-            DateTime end = DateTime.Now.AddMilliseconds(this.TimeoutInMSecs);
             lock (this.entries)
             {
+                this.Expect(messageType, messageID);
+                CacheEntry entry = this.entries[key]; // kept even if another Expect prunes it once expired
                 while (true)
                 {
-                    CacheEntry entry = this.entries[key];
-                    TimeSpan left = end - DateTime.Now;
+                    TimeSpan left = entry.GetExpiry() - DateTime.Now;
                     if (entry.GetValue() != null || left <= TimeSpan.Zero)
                     {
                         this.entries.Remove(key);

@@ -78,4 +78,15 @@ public class ClientTests : IDisposable
         Assert.Empty(alice.BasicOutter.IsUserOnline(new List<string>()));
         Assert.Throws<TimeoutException>(() => alice.BasicOutter.Ping());
     }
+
+    [Fact]
+    public void ReplyWaitEndsAtTheExpiryStoredBeforeTheSendEvenIfPruned()
+    {
+        ClientResponses.ResponseManager responses = new ClientResponses.ResponseManager { TimeoutInMSecs = 300 };
+        responses.Expect(1, 1); // as before a send
+        DateTime expiry = DateTime.Now.AddMilliseconds(300);
+        new Thread(() => { SpinWait.SpinUntil(() => DateTime.Now > expiry.AddMilliseconds(30), 5000); responses.Expect(1, 2); }).Start();
+        Thread.Sleep(100); // the pickup comes later than the send
+        Assert.Throws<TimeoutException>(() => responses.PickupResponse(1, 1));
+    }
 }
