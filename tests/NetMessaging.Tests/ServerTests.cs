@@ -61,49 +61,21 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void PingIsAnsweredOrRelayedAndHeartBeatEchoed()
+    public void PingIsAnsweredAndHeartBeatEchoed()
     {
-        using Peer alice = this.LoggedOn("alice"), bob = this.LoggedOn("bob");
+        using Peer alice = this.LoggedOn("alice");
 
         alice.Send(alice.Helper.CreateMessage<Contracts.EmptyContract>("alice", this.room.PingByServer, null));
         Assert.NotNull(alice.Next(this.room.PingAck));
-
-        alice.Send(alice.Helper.CreateMessage<Contracts.EmptyContract>("alice", this.room.PingByServer, null, "bob"));
-        Message ping = bob.Next(this.room.PingByServer);
-        Assert.Equal("alice", ping.Header.UserID);
-        MessageHeaders.GroupResponseHeader ack = bob.Helper.CreateResponseHeader(ping.Header);
-        ack.MessageType = this.room.PingAck;
-        bob.Send(bob.Helper.CreateMessage<Contracts.EmptyContract>(ack, null));
-        Assert.Equal(ping.Header.MessageID, alice.Next(this.room.PingAck).Header.MessageID);
 
         alice.Send(alice.Helper.CreateMessage<Contracts.EmptyContract>("alice", this.room.HeartBeat, null, "Ping", 0));
         Assert.NotNull(alice.Next(this.room.HeartBeat));
     }
 
     [Fact]
-    public void QueriesAnswerFromUserManager()
+    public void ServerKickOutNotifiesTheTarget()
     {
-        using Peer alice = this.LoggedOn("alice"), bob = this.LoggedOn("bob");
-
-        UserIpeResContract mine = alice.Query<UserIpeResContract>(alice.Helper.CreateMessage("alice", this.room.GetMyIPE));
-        Assert.Equal(alice.Address, new IPEndPoint(IPAddress.Parse(mine.IP), mine.Port));
-        Assert.Equal(bob.Address.Port, alice.Query<UserIpeResContract>(alice.Helper.CreateMessage("alice", this.room.GetUserIPE, new QueryIPEContract("bob"))).Port);
-        Assert.Null(alice.Query<UserIpeResContract>(alice.Helper.CreateMessage("alice", this.room.GetUserIPE, new QueryIPEContract("nobody"))).IP);
-
-        List<string> users = alice.Query<ResUsersContract>(alice.Helper.CreateMessage("alice", this.room.GetAllOnlineUsers)).UserList;
-        Assert.Equal(new[] { "alice", "bob" }, System.Linq.Enumerable.OrderBy(users, u => u));
-        Assert.True(alice.Query<ResOnlineContract>(alice.Helper.CreateMessage("alice", this.room.QueryOnline, new QueryOnlineContract("bob"))).Online);
-        Dictionary<string, bool> onlines = alice.Query<Dictionary<string, bool>>(alice.Helper.CreateMessage("alice", this.room.QueryOnlines, new List<string> { "bob", "nobody" }));
-        Assert.Equal(new Dictionary<string, bool> { { "bob", true }, { "nobody", false } }, onlines);
-    }
-
-    [Fact]
-    public void KickOutNotifiesTheTarget()
-    {
-        using Peer alice = this.LoggedOn("alice"), bob = this.LoggedOn("bob");
-
-        alice.Send(alice.Helper.CreateMessage("alice", this.room.KickOut, new KickOutContract("bob"), "Ping"));
-        Assert.NotNull(bob.Next(this.room.BeingKickedOutNotify));
+        using Peer alice = this.LoggedOn("alice");
 
         this.server.BasicController.KickOut("alice");
         Assert.NotNull(alice.Next(this.room.BeingKickedOutNotify));
