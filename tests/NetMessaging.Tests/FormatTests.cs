@@ -97,6 +97,8 @@ public class FormatTests
 
         Assert.Equal("alice", registry.GetUserIdByAddress(new IPEndPoint(IPAddress.Loopback, 5000)));
         Assert.Equal(From, registry.GetAddress("alice"));
+        Assert.Throws<System.ArgumentException>(() => registry.Add(new UserData { UserID = "bob", Address = From }));
+        Assert.Null(registry.GetUser("bob"));
         registry.Remove("alice");
         Assert.Null(registry.GetUserIdByAddress(From));
         Assert.Null(registry.GetUser("alice"));

@@ -27,9 +27,11 @@ namespace App.Server.Users
         {
             lock (m_locker)
             {
-                // Dictionary.Add throws on a duplicate id or address. If the id is new but the
-                // address is taken, the first Add has already succeeded and the second then
-                // throws.
+                // Throws on a duplicate id or address before either map is changed.
+                if (m_epUserIDDic.ContainsKey(userData.Address))
+                {
+                    throw new System.ArgumentException("The address is already registered to another user.");
+                }
                 m_userIDEpDic.Add(userData.UserID, userData);
                 m_epUserIDDic.Add(userData.Address, userData.UserID);
             }
@@ -78,18 +80,20 @@ namespace App.Server.Users
             }
         }
      
-        /// <summary>
-        /// This read, like ContainsAddress and GetCount, takes no lock, so it can race with a
-        /// concurrent Add or Remove.
-        /// </summary>
         public bool ContainsUser(string key)
         {
-            return m_userIDEpDic.ContainsKey(key);
+            lock (m_locker)
+            {
+                return m_userIDEpDic.ContainsKey(key);
+            }
         }
 
          public bool ContainsAddress(IPEndPoint key)
         {
-            return m_epUserIDDic.ContainsKey(key);
+            lock (m_locker)
+            {
+                return m_epUserIDDic.ContainsKey(key);
+            }
         }
 
         public IPEndPoint GetAddress(string key)
@@ -133,7 +137,10 @@ namespace App.Server.Users
 
         public int GetCount()
         {
-            return m_userIDEpDic.Count;
+            lock (m_locker)
+            {
+                return m_userIDEpDic.Count;
+            }
         }
        
     }
