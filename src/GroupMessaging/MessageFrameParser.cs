@@ -73,7 +73,8 @@ namespace GroupMessaging
                 else
                 {
                     //获取消息的总长度
-                    int totalMessageSize = helper.MessageHeaderLength + header.MessageBodyLength;
+                    // Summed as long, so a body length near int.MaxValue can't wrap negative.
+                    long totalMessageSize = (long)helper.MessageHeaderLength + header.MessageBodyLength;
                     // A negative body length would make the total smaller than the buffer and pass
                     // the truncation check, so it is rejected first.
                     if (header.MessageBodyLength < 0)

@@ -59,6 +59,8 @@ public class FormatTests
         byte[] negative = (byte[])frame.Clone();
         System.BitConverter.GetBytes(-5).CopyTo(negative, 9);
         Assert.Equal(MessageInvalidType.InvalidHeader, parser.ParseMessage(From, negative).GetInvalidType());
+        System.BitConverter.GetBytes(int.MaxValue - 1).CopyTo(negative, 9);
+        Assert.Equal(MessageInvalidType.DataLacked, parser.ParseMessage(From, negative).GetInvalidType());
     }
 
     [Fact]
