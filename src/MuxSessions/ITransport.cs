@@ -314,7 +314,8 @@ namespace MuxSessions
                     rate = 1.2F;
                 } 
 
-                this._sendingQueueSize = (int)(this._sendingQueueSize * rate);
+                // A rate above 1 grows the window by at least one, so 4 * 1.2 becomes 5, not 4.
+                this._sendingQueueSize = rate > 1 ? Math.Max(this._sendingQueueSize + 1, (int)(this._sendingQueueSize * rate)) : (int)(this._sendingQueueSize * rate);
             }
 
             if (this._sendingQueueSize > ITransport.MaxWindowSize)

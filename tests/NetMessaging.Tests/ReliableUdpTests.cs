@@ -116,6 +116,11 @@ public class ReliableUdpTests
         Assert.Equal(144, t.GetWindowSize());
         for (int i = 0; i < 30; i++) t.CheckResend(2000);
         Assert.Equal(4, t.GetWindowSize());
+        for (int i = 0; i < 3; i++) t.SendPayload(++id, new byte[1], 0, 1, ChunkPosition.Ignore);
+        t.CheckResend(2000); // three sends, one resend: 4 * 1.2 still grows
+        Assert.Equal(5, t.GetWindowSize());
+        t.CheckResend(2000);
+        Assert.Equal(4, t.GetWindowSize());
 
         t.ProcessAcks(0, id, new[] { id + 1 }, true);
         CleanPeriod();
