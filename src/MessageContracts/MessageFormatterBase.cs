@@ -46,15 +46,16 @@ namespace MessageContracts
 
         private int GetNextMessageID()
         {
-            // At int.MaxValue the counter restarts at 0, so the next ID handed out is 1 instead of
-            // overflowing to a negative value.
-            if (this.messageIDCounter == int.MaxValue)
+            // After int.MaxValue the next ID handed out is 1 instead of a negative value. The
+            // counter only moves by compare-and-swap, so concurrent callers get distinct IDs.
+            int current, next;
+            do
             {
-                this.messageIDCounter = 0;
+                current = this.messageIDCounter;
+                next = current == int.MaxValue ? 1 : current + 1;
             }
-
-            Interlocked.Increment(ref this.messageIDCounter);
-            return this.messageIDCounter;
+            while (Interlocked.CompareExchange(ref this.messageIDCounter, next, current) != current);
+            return next;
         }
 
         public Message CreateMessage(string userID, int messageType)
