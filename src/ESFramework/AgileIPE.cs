@@ -20,6 +20,7 @@ namespace ESFramework
             {
                 ipAddress = value;
                 if(ipAddress!=null) ipAddress = ipAddress.Trim();
+                ipeCache = null;
             }
         }
 
@@ -30,7 +31,7 @@ namespace ESFramework
         public int Port
         {
             get { return port; }
-            set { port = value; }
+            set { port = value; ipeCache = null; }
         }
 
         private IPEndPoint ipeCache = null;
@@ -41,8 +42,8 @@ namespace ESFramework
         {
             get 
             {
-                // Built once on first read and never cleared, so later changes to IPAddress or
-                // Port don't reach it. Parse throws if the text is null or not a valid address.
+                // Built on first read and cleared when IPAddress or Port changes. Parse throws if
+                // the text is null or not a valid address.
                 if (ipeCache == null) ipeCache = new IPEndPoint(System.Net.IPAddress.Parse(ipAddress), port);
                 return ipeCache;
             }
