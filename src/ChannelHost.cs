@@ -64,7 +64,7 @@ internal class ChannelHost : IDisposable
         roomProcessor.SetChannel(this.channelSession);
         roomProcessor.SetRoomEventListener(this.basicOutter);
 
-        this.fileTransferManager.SetTransferSettings(this.channelSession);
+        this.fileTransferManager.SetChannelSession(this.channelSession);
         this.fileTransferManager.SetMessageHelper(this.messageHelper);
         this.fileTransferManager.Initialize(userID, NetServer.FilePackageMessageType);
         this.basicOutter.Closing += this.fileTransferManager.DisruptOnSelfOffline;

@@ -72,7 +72,7 @@ namespace FileTransceiverApp
             this.localID = localID;          
 
             // The channel is picked once, here, from whatever was set before this call.
-            // SetFileSource, SetTransferSettings and SetMessageHelper must therefore run first,
+            // SetFileSource, SetChannelSession and SetMessageHelper must therefore run first,
             // and setting them later does not replace the channel already built.
             if (this.IsFileSourceMissing())
             {
@@ -89,7 +89,7 @@ namespace FileTransceiverApp
             this.logger = agileLogger ?? new EmptyAgileLogger();
         }
 
-        public void SetTransferSettings(ChannelSession channelSession)
+        public void SetChannelSession(ChannelSession channelSession)
         {
             this.channelSession = channelSession;
         }
@@ -124,13 +124,13 @@ namespace FileTransceiverApp
 
         #region 操作
 
-        public void StartTransfer(string text, ulong num, string disrupttedFileRelativePath, ulong disrupttedFileReceivedCount)
+        public void StartTransfer(string projectID, ulong transferedBefore, string disrupttedFileRelativePath, ulong disrupttedFileReceivedCount)
         {
-            TransferingProject transProject = this.FindProject(text);
+            TransferingProject transProject = this.FindProject(projectID);
             if (transProject != null)
             {
                 SendingFileParas paras = this.sendingParasProvider.GetSendingParas(transProject.AccepterID);
-                int PackageSize = paras.FilePackageSize;
+                int packageSize = paras.FilePackageSize;
                 int sendingSpan = paras.SendingSpanInMSecs;
               
 
@@ -139,7 +139,7 @@ namespace FileTransceiverApp
                 // way, so a provider must not return null.
                 if (transProject.GetSendingParas() != null)
                 {
-                    PackageSize = transProject.GetSendingParas().FilePackageSize;
+                    packageSize = transProject.GetSendingParas().FilePackageSize;
                     sendingSpan = transProject.GetSendingParas().SendingSpanInMSecs;
                 }
 
@@ -147,16 +147,16 @@ namespace FileTransceiverApp
                 if (transProject.IsFolder)
                 {
                     activeSender = new FolderSender(this.logger, this.transferChannel,
-                        transProject.OriginPath, transProject.AccepterID, disrupttedFileRelativePath, num, disrupttedFileReceivedCount);
+                        transProject.OriginPath, transProject.AccepterID, disrupttedFileRelativePath, transferedBefore, disrupttedFileReceivedCount);
                 }
                 else
                 {
                     activeSender = new FileSender(this.logger, this.transferChannel,
                         transProject.OriginPath, transProject.AccepterID,
-                        num);
+                        transferedBefore);
                 }
 
-                activeSender.PackageSize = PackageSize;
+                activeSender.PackageSize = packageSize;
                 activeSender.SendingSpan = sendingSpan;
                 // The read buffer size is copied when the sender is created; changing
                 // FileReadBufferSize later only affects transfers started afterwards.
@@ -172,7 +172,7 @@ namespace FileTransceiverApp
                 activeSenders.Add(activeSender.ProjectID, activeSender);
                 // A zero offset means a fresh send; any other value is treated as resuming from
                 // that many bytes already received, for example 4096 resumes after the first 4 KB.
-                if (num == 0)
+                if (transferedBefore == 0)
                 {
                     FileTransStarted(transProject);
                 }
@@ -205,29 +205,29 @@ namespace FileTransceiverApp
             FileTransProgress(projectID, total, transfered);
         }
 
-        private void OnSenderCompleted(string text)
+        private void OnSenderCompleted(string projectID)
         {
-            TransferingProject transProject = this.FindProject(text);
+            TransferingProject transProject = this.FindProject(projectID);
             if (transProject != null)
             {
                 // Both records are removed before the event is raised, so a handler that looks up
                 // the project ID finds nothing and may reuse the ID.
-                activeSenders.Remove(text);
-                this.transferingProjects.Remove(text);
+                activeSenders.Remove(projectID);
+                this.transferingProjects.Remove(projectID);
                 FileTransCompleted(transProject);
             }
         }
 
-        private void OnSenderDisruptted(string text, FileTransDisrupttedType fileTransDisrupttedType, string text2)
+        private void OnSenderDisruptted(string projectID, FileTransDisrupttedType fileTransDisrupttedType, string cause)
         {
-            TransferingProject transProject = this.FindProject(text);
+            TransferingProject transProject = this.FindProject(projectID);
             if (transProject != null)
             {
                 // The disruption detail is kept on the project so handlers can read it after the
                 // project leaves the tables.
-                transProject.SetDisruptInfo(text2);
-                activeSenders.Remove(text);
-                this.transferingProjects.Remove(text);
+                transProject.SetDisruptInfo(cause);
+                activeSenders.Remove(projectID);
+                this.transferingProjects.Remove(projectID);
                 FileTransDisruptted(transProject, fileTransDisrupttedType);
             }
         }       
@@ -238,44 +238,44 @@ namespace FileTransceiverApp
         /// that was registered but never started is removed and reported here directly instead. An
         /// unknown ID does nothing.
         /// </summary>
-        public void DisruptTransfer(string text, FileTransDisrupttedType fileTransDisrupttedType, string text2)
+        public void DisruptTransfer(string projectID, FileTransDisrupttedType fileTransDisrupttedType, string cause)
         {
-            ActiveSender transUnit = activeSenders.Get(text);
+            ActiveSender transUnit = activeSenders.Get(projectID);
             if (transUnit != null)
             {
-                transUnit.Disrupt(fileTransDisrupttedType, text2);
+                transUnit.Disrupt(fileTransDisrupttedType, cause);
                 return;
             }
 
-            TransferingProject transProject = this.transferingProjects.Get(text);
+            TransferingProject transProject = this.transferingProjects.Get(projectID);
             if (transProject != null)
             {
-                this.transferingProjects.Remove(text);
-                transProject.SetDisruptInfo(text2);
+                this.transferingProjects.Remove(projectID);
+                transProject.SetDisruptInfo(cause);
                 FileTransDisruptted(transProject, fileTransDisrupttedType);
             }
 
         }
 
-        public void DisruptOnDestOffline(string text)
+        public void DisruptOnDestOffline(string accepterID)
         {
             // The ID list is built up front because DisruptTransfer removes entries from the
             // tables being iterated.
-            IList<string> projectIDs = GetProjectIds(text);
+            IList<string> projectIDs = GetProjectIds(accepterID);
 
-            foreach (string text2 in projectIDs)
+            foreach (string projectID in projectIDs)
             {
-                this.DisruptTransfer(text2, FileTransDisrupttedType.DestOffline, null);
+                this.DisruptTransfer(projectID, FileTransDisrupttedType.DestOffline, null);
             }
         }
 
-        public void DisruptOnChannelClosed(string text)
+        public void DisruptOnChannelClosed(string accepterID)
         {
-            IList<string> projectIDs = GetProjectIds(text);
+            IList<string> projectIDs = GetProjectIds(accepterID);
 
-            foreach (string text2 in projectIDs)
+            foreach (string projectID in projectIDs)
             {
-                this.DisruptTransfer(text2, FileTransDisrupttedType.ReliableP2PChannelClosed, null);
+                this.DisruptTransfer(projectID, FileTransDisrupttedType.ReliableP2PChannelClosed, null);
             }
         }
 
@@ -287,9 +287,9 @@ namespace FileTransceiverApp
             // This uses every registered project, including those not yet started, so each one
             // gets a SelfOffline report and not only the active senders.
             IList<string> projectIDs = this.transferingProjects.GetKeyList();
-            foreach (string text2 in projectIDs)
+            foreach (string projectID in projectIDs)
             {
-                this.DisruptTransfer(text2, FileTransDisrupttedType.SelfOffline, null);
+                this.DisruptTransfer(projectID, FileTransDisrupttedType.SelfOffline, null);
             }
         }
         #endregion
@@ -297,17 +297,17 @@ namespace FileTransceiverApp
 
         #region 查询
 
-        public TransferingProject FindProject(string text)
+        public TransferingProject FindProject(string projectID)
         {
-            return this.transferingProjects.Get(text);
+            return this.transferingProjects.Get(projectID);
         }
 
-        public void GetSendingInfo(string text, out int sendingSpan, out int packageSize)
+        public void GetSendingInfo(string projectID, out int sendingSpan, out int packageSize)
         {
             // The result is 0 and 0 when no active sender exists for the ID, for example before
             // StartTransfer or after completion.
             sendingSpan = 0; packageSize = 0;
-            ActiveSender transUnit = activeSenders.Get(text);
+            ActiveSender transUnit = activeSenders.Get(projectID);
             if (transUnit != null)
             {                
                 sendingSpan = transUnit.SendingSpan;
@@ -318,13 +318,13 @@ namespace FileTransceiverApp
         /// <summary>
         /// 传入 null 表示查询全部正在发送的工程.
         /// </summary>
-        /// <param name="text"></param>
+        /// <param name="accepterID"></param>
         /// <returns></returns>
-        public List<string> GetProjectIds(string text)
+        public List<string> GetProjectIds(string accepterID)
         {
             // A null receiver returns only the IDs of running senders. A non-null receiver matches
             // every registered project for that receiver, whether or not it has started.
-            if (text == null)
+            if (accepterID == null)
             {
                 return this.activeSenders.GetKeyList();
             }
@@ -332,7 +332,7 @@ namespace FileTransceiverApp
             List<string> projectIDs = new List<string>();
             foreach (TransferingProject transProject in this.transferingProjects.GetAll())
             {
-                if (transProject.AccepterID == text)
+                if (transProject.AccepterID == accepterID)
                 {
                     projectIDs.Add(transProject.ProjectID);
                 }
@@ -341,11 +341,11 @@ namespace FileTransceiverApp
             return projectIDs;
         }
 
-        public void ResumeTransfer(string text)
+        public void ResumeTransfer(string projectID)
         {
             // Only folder transfers can be resumed in place; for a file transfer or an unknown ID
             // this does nothing.
-            FolderSender folderSender = this.activeSenders.Get(text) as FolderSender;
+            FolderSender folderSender = this.activeSenders.Get(projectID) as FolderSender;
             if (folderSender != null)
             {
                 folderSender.Resume();
@@ -364,7 +364,7 @@ namespace FileTransceiverApp
         {
         }
 
-        private static void OnFileTransProgress(string text, ulong num, ulong num2)
+        private static void OnFileTransProgress(string projectID, ulong total, ulong transfered)
         {
         }
 
