@@ -54,7 +54,7 @@ internal class ChannelHost : IDisposable
 
         this.basicOutter.SetUserId(userID);
         this.basicOutter.SetMessageType(basicRoom);
-        this.basicOutter.SetRequestDispatcher(this.messageHelper);
+        this.basicOutter.SetMessageHelper(this.messageHelper);
         this.basicOutter.SetChannelSession(this.channelSession);
         this.basicOutter.SetChannel(this);
 
@@ -71,9 +71,9 @@ internal class ChannelHost : IDisposable
 
         GroupMessageTypeRoom groupRoom = new GroupMessageTypeRoom();
         this.groupClient.SetGroupMessageType(groupRoom);
-        this.groupClient.SetContractHost(this.messageHelper);
+        this.groupClient.SetMessageHelper(this.messageHelper);
         this.groupClient.SetMessageSender(this.channelSession);
-        this.groupClient.SetMessageCodec(this);
+        this.groupClient.SetChannelHost(this);
         this.groupClient.SetAppServerId(MessageFormatterBase.DefaultDestID);
         this.groupClient.GroupmateOffline += this.fileTransferManager.DisruptOnDestOffline;
 

@@ -4,17 +4,17 @@ using MessageSerialization;
 
 internal class FilePackageSender : TransferChannel
 {
-	public FilePackageSender(string curUserID, int _filePackageMessageType, ChannelSession _messageTransceiver, MessageHelper helper)
+	public FilePackageSender(string curUserID, int filePackageMessageType, ChannelSession channelSession, MessageHelper helper)
 	{
 		this.currentUserID = curUserID;
-		this.filePackageMessageType = _filePackageMessageType;
-		this.channelSession = _messageTransceiver;
+		this.filePackageMessageType = filePackageMessageType;
+		this.channelSession = channelSession;
 		this.messageHelper = helper;
 	}
 
-	public void SendFilePackage(string text, ESPlus.FileTransceiver.FilePackage filePackage)
+	public void SendFilePackage(string accepterID, ESPlus.FileTransceiver.FilePackage filePackage)
 	{
-		Message toBeSent = this.messageHelper.CreateMessage<ESPlus.FileTransceiver.FilePackage>(this.currentUserID, this.filePackageMessageType, filePackage, text);
+		Message toBeSent = this.messageHelper.CreateMessage<ESPlus.FileTransceiver.FilePackage>(this.currentUserID, this.filePackageMessageType, filePackage, accepterID);
 		this.channelSession.Send(toBeSent, false, ActionTypeOnChannelIsBusy.Continue);
 	}
 

@@ -160,12 +160,12 @@ namespace BasicMessageServer
 
         #region [踢人]
 
-        public void KickOut(string text)
+        public void KickOut(string userID)
         {
-            IPEndPoint ipe = this.userManager.GetUserAddress(text);
+            IPEndPoint ipe = this.userManager.GetUserAddress(userID);
             if (ipe != null)
             {
-                Message notifyMessage = this.messageHelper.CreateMessage<EmptyContract>("", this.messageTypeRoom.BeingKickedOutNotify, null, text);
+                Message notifyMessage = this.messageHelper.CreateMessage<EmptyContract>("", this.messageTypeRoom.BeingKickedOutNotify, null, userID);
                 this.messageChannel.PostMessage(notifyMessage, ipe, ActionTypeOnChannelIsBusy.Continue);
             }
         }

@@ -28,7 +28,7 @@ namespace GroupClient
             this.messageTypeRoom = typeRoom;
         }
 
-        public void SetContractHost(MessageHelper helper)
+        public void SetMessageHelper(MessageHelper helper)
         {
             this.messageHelper = helper;
         }
@@ -45,7 +45,7 @@ namespace GroupClient
             p2pController = iP2PController == null ? new EmptyP2PController() : iP2PController;
         }
 
-        public void SetMessageCodec(ChannelHost host)
+        public void SetChannelHost(ChannelHost host)
         {
             this.channelHost = host;
         }
@@ -55,36 +55,36 @@ namespace GroupClient
             return appServerIdSet;
         }
 
-        public void SetAppServerId(string text)
+        public void SetAppServerId(string appServerId)
         {
-            appServerId = text;
+            this.appServerId = appServerId;
             // This flag is kept apart from the id value, so HasAppServerId reports only whether
             // the setter ran, even if it was given an empty string.
             appServerIdSet = true;
         }
 
-        internal void RaiseGroupmateConnected(string text)
+        internal void RaiseGroupmateConnected(string userID)
         {
             // Raising events with no subscribers is skipped instead of throwing.
             if (GroupmateConnected != null)
             {
-                GroupmateConnected(text);
+                GroupmateConnected(userID);
             }
         }
 
-        internal void RaiseGroupmateOffline(string text)
+        internal void RaiseGroupmateOffline(string userID)
         {
             if (GroupmateOffline != null)
             {
-                GroupmateOffline(text);
+                GroupmateOffline(userID);
             }
         }
 
-        internal void RaiseBroadcastReceived(string text, string text2, int num, byte[] array)
+        internal void RaiseBroadcastReceived(string sourceUserID, string groupID, int infoType, byte[] info)
         {
             if (BroadcastReceived != null)
             {
-                BroadcastReceived(text, text2, num, array);
+                BroadcastReceived(sourceUserID, groupID, infoType, info);
             }
         }
 
@@ -102,13 +102,13 @@ namespace GroupClient
         }
 
         /// <summary>
-        /// Broadcasts through the server rather than to each member. The group id in text goes both
+        /// Broadcasts through the server rather than to each member. The group id goes both
         /// into the contract and into the message itself.
         /// </summary>
-        public void Broadcast(string text, int infoType, byte[] info, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
+        public void Broadcast(string groupID, int infoType, byte[] info, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
         {
-            BroadcastContract broadcastContract = new BroadcastContract(text, infoType, info,actionTypeOnChannelIsBusy);
-            Message requestMessage = messageHelper.CreateMessage<BroadcastContract>(appServerId, messageTypeRoom.BroadcastByServer, broadcastContract, text);
+            BroadcastContract broadcastContract = new BroadcastContract(groupID, infoType, info,actionTypeOnChannelIsBusy);
+            Message requestMessage = messageHelper.CreateMessage<BroadcastContract>(appServerId, messageTypeRoom.BroadcastByServer, broadcastContract, groupID);
             channelSession.Send(requestMessage, true, actionTypeOnChannelIsBusy);
         }
 

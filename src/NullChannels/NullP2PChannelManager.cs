@@ -14,7 +14,7 @@ namespace NullChannels
         /// <summary>
         /// Always reports failure without sending, whatever the busy-channel action.
         /// </summary>
-        public bool SendMessage(string text, Message message, bool flag, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
+        public bool SendMessage(string userID, Message message, bool post, ESFramework.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
         {
             return false;
         }
@@ -23,7 +23,7 @@ namespace NullChannels
         /// <summary>
         /// No peer channel ever exists here.
         /// </summary>
-        public bool IsP2PChannelExist(string text)
+        public bool IsP2PChannelExist(string userID)
         {
             return false;
         }

@@ -10,14 +10,14 @@ using MessageSerialization;
 namespace App.Basic.Outbound
 {
     /// <summary>
-    /// Client-side agent for the basic operations. Every request is built with m_targetAddress as
+    /// Client-side agent for the basic operations. Every request is built with m_userID as
     /// its user id, so SetUserId should be called before use; until then that id is the empty
     /// string.
     /// </summary>
     class BasicOutterAgent : IBasicOutter
     {
         bool m_isLogon = false;
-        string m_targetAddress = "";
+        string m_userID = "";
         BasicMessageTypeRoom m_basicMessageTypeRoom = null;
         MessageHelper m_messageHelper = null;
         ChannelSession m_channelSession = null;
@@ -42,7 +42,7 @@ namespace App.Basic.Outbound
         /// </summary>
         public void SetUserId(string userID)
         {
-            m_targetAddress = userID;
+            m_userID = userID;
             m_isLogon = true;
         }
 
@@ -56,7 +56,7 @@ namespace App.Basic.Outbound
             m_basicMessageTypeRoom = basicMessageTypeRoom;
         }
 
-        public void SetRequestDispatcher(MessageHelper messageHelper)
+        public void SetMessageHelper(MessageHelper messageHelper)
         {
             m_messageHelper = messageHelper;
         }
@@ -75,36 +75,36 @@ namespace App.Basic.Outbound
         public int Ping()
         {
             DateTime start = DateTime.Now;
-            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_targetAddress, m_basicMessageTypeRoom.PingByServer, null);
+            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByServer, null);
             Message ack = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.PingAck);
             return (int)(DateTime.Now - start).TotalMilliseconds;
         }
 
         /// <summary>
-        /// Same as Ping, but the request carries text and goes through QueryResponseByServer.
+        /// Same as Ping, but the request is addressed to targetUserID and goes through QueryResponseByServer.
         /// </summary>
-        public int PingByServer(string text)
+        public int PingByServer(string targetUserID)
         {
             DateTime start = DateTime.Now;
-            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_targetAddress, m_basicMessageTypeRoom.PingByServer, null, text);
+            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByServer, null, targetUserID);
             Message ack = m_channelSession.QueryResponseByServer(uns, m_basicMessageTypeRoom.PingAck);
             return (int)(DateTime.Now - start).TotalMilliseconds;
         }
 
         /// <summary>
-        /// Throws if there is no P2P channel for text, so a ping never falls back to the server.
+        /// Throws if there is no P2P channel for targetUserID, so a ping never falls back to the server.
         /// The send discards the message when no channel exists and carries on when the channel is
         /// busy; the reply is then picked up by the sent message's id.
         /// </summary>
-        public int PingByP2PChannel(string text)
+        public int PingByP2PChannel(string targetUserID)
         {
-            if (!m_channelSession.IsP2PChannelExist(text))
+            if (!m_channelSession.IsP2PChannelExist(targetUserID))
             {
-                throw new InvalidOperationException(BasicLanguage.GetValue("ZeroFramework.Class1.1016") + text + BasicLanguage.GetValue("ZeroFramework.Class1.1017"));
+                throw new InvalidOperationException(BasicLanguage.GetValue("ZeroFramework.Class1.1016") + targetUserID + BasicLanguage.GetValue("ZeroFramework.Class1.1017"));
             }
             DateTime start = DateTime.Now;
-            Message uns1 = m_messageHelper.CreateMessage<EmptyContract>(m_targetAddress, m_basicMessageTypeRoom.PingByP2PChannel, null, text);
-            m_channelSession.SendByP2PChannel(uns1, ESFramework.Passive.ActionTypeOnNoP2PChannel.Discard, false, text, ESFramework.ActionTypeOnChannelIsBusy.Continue);
+            Message uns1 = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByP2PChannel, null, targetUserID);
+            m_channelSession.SendByP2PChannel(uns1, ESFramework.Passive.ActionTypeOnNoP2PChannel.Discard, false, targetUserID, ESFramework.ActionTypeOnChannelIsBusy.Continue);
 
             // The wait is matched on PingAck plus the request's MessageID, so a reply to a
             // different ping is not counted.
@@ -114,7 +114,7 @@ namespace App.Basic.Outbound
 
         public System.Net.IPEndPoint GetMyIPE()
         {
-            Message uns = m_messageHelper.CreateMessage(m_targetAddress, m_basicMessageTypeRoom.GetMyIPE);
+            Message uns = m_messageHelper.CreateMessage(m_userID, m_basicMessageTypeRoom.GetMyIPE);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.GetMyIPE);
             ESPlus.Application.Basic.UserIpeResContract con = m_messageHelper.DeserializeBody<ESPlus.Application.Basic.UserIpeResContract>(resUns);
@@ -127,7 +127,7 @@ namespace App.Basic.Outbound
         {
             ESPlus.Application.Basic.QueryIPEContract queryContract = new ESPlus.Application.Basic.QueryIPEContract(targetUserID);
 
-            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.QueryIPEContract>(m_targetAddress, m_basicMessageTypeRoom.GetUserIPE, queryContract);
+            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.QueryIPEContract>(m_userID, m_basicMessageTypeRoom.GetUserIPE, queryContract);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.GetUserIPE);
             ESPlus.Application.Basic.UserIpeResContract con = m_messageHelper.DeserializeBody<ESPlus.Application.Basic.UserIpeResContract>(resUns);
@@ -138,7 +138,7 @@ namespace App.Basic.Outbound
 
         public List<string> GetAllOnlineUsers()
         {
-            Message uns = m_messageHelper.CreateMessage(m_targetAddress, m_basicMessageTypeRoom.GetAllOnlineUsers);
+            Message uns = m_messageHelper.CreateMessage(m_userID, m_basicMessageTypeRoom.GetAllOnlineUsers);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.GetAllOnlineUsers);
             ESPlus.Application.Basic.ResUsersContract con = m_messageHelper.DeserializeBody<ESPlus.Application.Basic.ResUsersContract>(resUns);
@@ -149,7 +149,7 @@ namespace App.Basic.Outbound
         public bool IsUserOnline(string targetUserID)
         {
             ESPlus.Application.Basic.QueryOnlineContract queryContract = new ESPlus.Application.Basic.QueryOnlineContract(targetUserID);
-            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.QueryOnlineContract>(m_targetAddress, m_basicMessageTypeRoom.QueryOnline, queryContract);
+            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.QueryOnlineContract>(m_userID, m_basicMessageTypeRoom.QueryOnline, queryContract);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.QueryOnline);
             ESPlus.Application.Basic.ResOnlineContract con = m_messageHelper.DeserializeBody<ESPlus.Application.Basic.ResOnlineContract>(resUns);
@@ -164,7 +164,7 @@ namespace App.Basic.Outbound
                 return new Dictionary<string, bool>();
             }
 
-            Message uns = m_messageHelper.CreateMessage<List<string>>(m_targetAddress, m_basicMessageTypeRoom.QueryOnlines, list);
+            Message uns = m_messageHelper.CreateMessage<List<string>>(m_userID, m_basicMessageTypeRoom.QueryOnlines, list);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.QueryOnlines);
             Dictionary<string, bool> dic = m_messageHelper.DeserializeBody<Dictionary<string, bool>>(resUns);
@@ -179,7 +179,7 @@ namespace App.Basic.Outbound
             // The logon request carries this process's configured address so the server can record
             // it.
             ESPlus.Application.Basic.ReqLogonContract ctt = new ESPlus.Application.Basic.ReqLogonContract(password, systemToken, ConfigurationAccessor.GetInstance().MyAddress);
-            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.ReqLogonContract>(m_targetAddress, m_basicMessageTypeRoom.Logon, ctt);
+            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.ReqLogonContract>(m_userID, m_basicMessageTypeRoom.Logon, ctt);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.Logon);
             // The reply is deserialized as ResLogonContract and returned as a LogonFullResponse.
@@ -190,7 +190,7 @@ namespace App.Basic.Outbound
         {
             // Heartbeats are fire-and-forget. No reply is awaited, and the message is still sent
             // when the channel is busy.
-            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_targetAddress, m_basicMessageTypeRoom.HeartBeat, null, "Ping", 0);
+            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.HeartBeat, null, "Ping", 0);
             m_channelSession.Send(uns, false, ESFramework.ActionTypeOnChannelIsBusy.Continue);
         }
 
@@ -198,7 +198,7 @@ namespace App.Basic.Outbound
         {
             // Fire-and-forget like the heartbeat; whether the kick-out succeeded is never reported
             // back.
-            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.KickOutContract>(m_targetAddress, m_basicMessageTypeRoom.KickOut, new ESPlus.Application.Basic.KickOutContract(targetUserID), "Ping");
+            Message uns = m_messageHelper.CreateMessage<ESPlus.Application.Basic.KickOutContract>(m_userID, m_basicMessageTypeRoom.KickOut, new ESPlus.Application.Basic.KickOutContract(targetUserID), "Ping");
             m_channelSession.Send(uns, false, ESFramework.ActionTypeOnChannelIsBusy.Continue);
         }
         
