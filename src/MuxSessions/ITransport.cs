@@ -25,7 +25,7 @@ namespace MuxSessions
         private ESBasic.Collections.SortedArray<ulong> _unconfirmedIDPool = new ESBasic.Collections.SortedArray<ulong>();
         private ESBasic.Collections.SortedArray<ulong> _sentUnConfirmedIDPool = new ESBasic.Collections.SortedArray<ulong>();
         private object _lockForUnConfirmed = new object();
-        private int _currentDetectIP = 0;
+        private int _currentPeriodTime = 0;
         private ulong _lastNoConfirmationCount = 0;
         private int _totalSentDataCount = 0;
         private IUdpNotifier _client;
@@ -66,7 +66,7 @@ namespace MuxSessions
             return _sendingCircleBuffer.Count >= this._sendingQueueSize || _sendingCircleBuffer.GapIsFull(newCount);
         }
 
-        public UInt32 GetSentCount()
+        public UInt32 GetResendCount()
         {
             // This is the running count of resends, from acks and from the timer, not of first
             // sends.
@@ -88,72 +88,72 @@ namespace MuxSessions
         }
 
         /// <summary>
-        /// array lists the IDs still missing. Only those are resent; the IDs between them are
+        /// missingIDs lists the IDs still missing. Only those are resent; the IDs between them are
         /// dropped from the buffer as delivered.
         /// </summary>
-        public void ProcessAcks(UInt64 num, UInt64 endID, UInt64[] array, bool isMergeMode)
+        public void ProcessAcks(UInt64 startID, UInt64 endID, UInt64[] missingIDs, bool isMergeMode)
         {
             lock (this._lockForUnConfirmed)
             {
                 if (isMergeMode)
                 {
-                    // In merge mode array is read ascending: everything below the first entry is
+                    // In merge mode missingIDs is read ascending: everything below the first entry is
                     // removed, then each gap between neighbours.
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < missingIDs.Length; i++)
                     {
-                        UInt64 tmpNum = array[i];
+                        UInt64 missingID = missingIDs[i];
 
                         if (i == 0)
                         {
-                            _sendingCircleBuffer.RemoveSmaller(tmpNum - 1);
+                            _sendingCircleBuffer.RemoveSmaller(missingID - 1);
                         }
 
-                        EnhancedDatagram gcSending = _sendingCircleBuffer.Peek(tmpNum);
+                        EnhancedDatagram gcSending = _sendingCircleBuffer.Peek(missingID);
                         if (gcSending != null)
                         {
                             // An ID resent on the previous ack is skipped this time, so a missing
                             // datagram is resent on every other ack.
-                            if (!this._unconfirmedIDPool.Contains(tmpNum))
+                            if (!this._unconfirmedIDPool.Contains(missingID))
                             {
                                 _client.Send(gcSending.GetEnhancedData(), this.DestIPEndPoint);
-                                this._sentUnConfirmedIDPool.Add(tmpNum);
+                                this._sentUnConfirmedIDPool.Add(missingID);
                                 _noConfirmationCount++;
                             } 
                         } 
 
-                        if (i < array.Length - 1)
+                        if (i < missingIDs.Length - 1)
                         {
-                            _sendingCircleBuffer.RemoveBetween(tmpNum + 1, array[i + 1] - 1);
+                            _sendingCircleBuffer.RemoveBetween(missingID + 1, missingIDs[i + 1] - 1);
                         }
                     }
                 }
                 else
                 {
-                    // Otherwise array is read descending: IDs above the first entry up to endID
+                    // Otherwise missingIDs is read descending: IDs above the first entry up to endID
                     // are removed, then each gap down to the next entry.
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < missingIDs.Length; i++)
                     {
-                        UInt64 tmpNum = array[i];
+                        UInt64 missingID = missingIDs[i];
 
                         if (i == 0)
                         {
-                            _sendingCircleBuffer.RemoveBetween(tmpNum + 1, endID);
+                            _sendingCircleBuffer.RemoveBetween(missingID + 1, endID);
                         }
 
-                        EnhancedDatagram gcSending = _sendingCircleBuffer.Peek(tmpNum);
+                        EnhancedDatagram gcSending = _sendingCircleBuffer.Peek(missingID);
                         if (gcSending != null)
                         {
-                            if (!this._unconfirmedIDPool.Contains(tmpNum))
+                            if (!this._unconfirmedIDPool.Contains(missingID))
                             {
                                 _client.Send(gcSending.GetEnhancedData(), this.DestIPEndPoint);
-                                this._sentUnConfirmedIDPool.Add(tmpNum);
+                                this._sentUnConfirmedIDPool.Add(missingID);
                                 _noConfirmationCount++;
                             } 
                         }
 
-                        if (i < array.Length - 1)
+                        if (i < missingIDs.Length - 1)
                         {
-                            _sendingCircleBuffer.RemoveBetween(array[i + 1] + 1, tmpNum - 1);
+                            _sendingCircleBuffer.RemoveBetween(missingIDs[i + 1] + 1, missingID - 1);
                         }
                     }
                 }
@@ -161,7 +161,7 @@ namespace MuxSessions
                 //关键：交换两个pool
                 ESBasic.Collections.SortedArray<ulong> tmp = this._unconfirmedIDPool;
                 // The swap makes this round's resends the skip set for the next round; an empty
-                // array leaves that set empty.
+                // missingIDs leaves that set empty.
                 this._unconfirmedIDPool = this._sentUnConfirmedIDPool;
                 this._sentUnConfirmedIDPool = tmp;
 
@@ -170,27 +170,27 @@ namespace MuxSessions
         }
 
 
-        public void SendPayload(UInt64 num, byte[] array, int offset, int length, ChunkPosition chunkPosition)
+        public void SendPayload(UInt64 id, byte[] data, int offset, int length, ChunkPosition chunkPosition)
         {
-            PacketBuilder contentMessage = PacketBuilder.CreatePayload(num, array, offset, length, chunkPosition);
+            PacketBuilder contentMessage = PacketBuilder.CreatePayload(id, data, offset, length, chunkPosition);
             byte[] sendingData = contentMessage.GetSendingData();
-            // Buffered under num so acks and the timer can resend it; the other Send methods are
+            // Buffered under id so acks and the timer can resend it; the other Send methods are
             // never buffered or resent.
-            this._sendingCircleBuffer.Add(num, new EnhancedDatagram(sendingData, num));
+            this._sendingCircleBuffer.Add(id, new EnhancedDatagram(sendingData, id));
             this._client.Send(sendingData, this.DestIPEndPoint);
             ++_totalSentDataCount;
         }
 
-        public void SendBytes(byte[] array)
+        public void SendBytes(byte[] data)
         {
-            PacketBuilder notConfirmableMessage = PacketBuilder.CreateRaw(array);
+            PacketBuilder notConfirmableMessage = PacketBuilder.CreateRaw(data);
             byte[] sendingData = notConfirmableMessage.GetSendingData();
             this._client.Send(sendingData, this.DestIPEndPoint);
         }
 
-        public void SendAckPacket(UInt64 num, UInt64 num2, UInt64[] array, bool isMergeMode)
+        public void SendAckPacket(UInt64 startID, UInt64 endID, UInt64[] ids, bool isMergeMode)
         {
-            PacketBuilder confirmationMessage = PacketBuilder.CreateAck(num, num2, array, isMergeMode);
+            PacketBuilder confirmationMessage = PacketBuilder.CreateAck(startID, endID, ids, isMergeMode);
             byte[] sendingData = confirmationMessage.GetSendingData();
             this._client.Send(sendingData, this.DestIPEndPoint);
         }
@@ -263,15 +263,15 @@ namespace MuxSessions
                 } 
             }
             
-            this._currentDetectIP += timerPeekTime;
+            this._currentPeriodTime += timerPeekTime;
             // Once at least 2000 units of timerPeekTime have accumulated, the window is adjusted
             // and the period counters restart.
-            if (this._currentDetectIP >= 2000)
+            if (this._currentPeriodTime >= 2000)
             {
                 this.AdaptiveSendingQueueSize();
 
                 //重置
-                this._currentDetectIP = 0;
+                this._currentPeriodTime = 0;
                 // The snapshot is taken after adjusting, so the next period measures only its own
                 // resends.
                 this._lastNoConfirmationCount = this._noConfirmationCount;

@@ -49,26 +49,26 @@ namespace ESFramework.Engine.Udp.EnhancedP2P
         }
 
         /// <summary>
-        /// ID (uint64), chunk position (byte), then length bytes of array from offset.
+        /// ID (uint64), chunk position (byte), then length bytes of data from offset.
         /// </summary>
-        public static PacketBuilder CreatePayload(ulong id, byte[] array, int offset, int length, ChunkPosition chunkPosition)
+        public static PacketBuilder CreatePayload(ulong id, byte[] data, int offset, int length, ChunkPosition chunkPosition)
         {
-            return new PacketBuilder(PacketKind.Payload, w => { w.Write(id); w.Write((byte)chunkPosition); w.Write(array, offset, length); });
+            return new PacketBuilder(PacketKind.Payload, w => { w.Write(id); w.Write((byte)chunkPosition); w.Write(data, offset, length); });
         }
 
-        public static PacketBuilder CreateRaw(byte[] array)
+        public static PacketBuilder CreateRaw(byte[] data)
         {
-            return new PacketBuilder(PacketKind.Raw, w => w.Write(array));
+            return new PacketBuilder(PacketKind.Raw, w => w.Write(data));
         }
 
         /// <summary>
-        /// num and endID (uint64), merge mode (byte 0/1), ID count (int32), then the IDs (uint64 each).
+        /// startID and endID (uint64), merge mode (byte 0/1), ID count (int32), then the IDs (uint64 each).
         /// </summary>
-        public static PacketBuilder CreateAck(ulong num, ulong endID, ulong[] ids, bool isMergeMode)
+        public static PacketBuilder CreateAck(ulong startID, ulong endID, ulong[] ids, bool isMergeMode)
         {
             return new PacketBuilder(PacketKind.Ack, w =>
             {
-                w.Write(num);
+                w.Write(startID);
                 w.Write(endID);
                 w.Write(isMergeMode);
                 w.Write(ids.Length);
