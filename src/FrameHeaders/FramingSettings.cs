@@ -7,6 +7,6 @@ namespace FrameHeaders
     {
         byte MessageStartToken { get; }
         int MessageHeaderLength { get; }
-        MessageFraming.MessageHeader ParseFrame(byte[] array, int num);
+        MessageFraming.MessageHeader ParseFrame(byte[] array, int offset);
     }
 }

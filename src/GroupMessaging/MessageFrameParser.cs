@@ -37,26 +37,26 @@ namespace GroupMessaging
         /// <returns></returns>
         public ParseResult ParseMessage(System.Net.IPEndPoint iPEndPoint, byte[] array)
         {
-            //返回的一个MessageParser实例
-            ParseResult messageParser;
+            //返回的一个ParseResult实例
+            ParseResult parseResult;
             // A null buffer yields a null result rather than an invalid-type result, so callers
             // must check for null.
             if (array == null)
             {
-                //返回的messageParser为null
-                messageParser = null;
+                //返回的parseResult为null
+                parseResult = null;
             }
             else if (array.Length > maxMessageSize)
             {
                 // The size limit is tested before the header is read, so oversized frames are
                 // rejected without being parsed.
-                messageParser = new ParseResult(iPEndPoint, MessageInvalidType.MessageSizeOverflow);
+                parseResult = new ParseResult(iPEndPoint, MessageInvalidType.MessageSizeOverflow);
             }
             else if (array.Length < this.helper.MessageHeaderLength)
             {
                 // A buffer shorter than the header cannot be decoded yet and is reported as
                 // lacking data rather than invalid.
-                messageParser = new ParseResult(iPEndPoint, MessageInvalidType.DataLacked);
+                parseResult = new ParseResult(iPEndPoint, MessageInvalidType.DataLacked);
             }
             else
             {
@@ -64,11 +64,11 @@ namespace GroupMessaging
                 MessageHeader header = this.helper.ParseFrame(array, 0);
                 if (header == null)
                 {
-                    messageParser = new ParseResult(iPEndPoint, MessageInvalidType.InvalidHeader);
+                    parseResult = new ParseResult(iPEndPoint, MessageInvalidType.InvalidHeader);
                 }
                 else if (header.StartToken != helper.MessageStartToken)
                 {
-                    messageParser = new ParseResult(iPEndPoint, MessageInvalidType.InvalidToken);
+                    parseResult = new ParseResult(iPEndPoint, MessageInvalidType.InvalidToken);
                 }
                 else
                 {
@@ -79,14 +79,14 @@ namespace GroupMessaging
                     // the truncation check, so it is rejected first.
                     if (header.MessageBodyLength < 0)
                     {
-                        messageParser = new ParseResult(iPEndPoint, MessageInvalidType.InvalidHeader);
+                        parseResult = new ParseResult(iPEndPoint, MessageInvalidType.InvalidHeader);
                     }
                         //数据截断
                     else if (totalMessageSize > array.Length)
                     {
                         // With a header length of 8 and a body length of 20, the frame needs 28
                         // bytes, so a 25-byte buffer is reported as lacking data.
-                        messageParser = new ParseResult(iPEndPoint, MessageInvalidType.DataLacked);
+                        parseResult = new ParseResult(iPEndPoint, MessageInvalidType.DataLacked);
                     }
                     else
                     {
@@ -100,12 +100,12 @@ namespace GroupMessaging
                             System.Buffer.BlockCopy(array, helper.MessageHeaderLength, body, 0, header.MessageBodyLength);
                         }
                         StreamMessage message = new StreamMessage(header, body, 0, iPEndPoint);
-                        messageParser = new ParseResult(iPEndPoint, message);
+                        parseResult = new ParseResult(iPEndPoint, message);
                     }
                 }
             }
 
-            return messageParser;
+            return parseResult;
         }
 
         #endregion

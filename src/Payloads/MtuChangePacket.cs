@@ -47,11 +47,11 @@ namespace Payloads
         }
       
 
-        public static MtuChangePacket FromRemaining(byte[] array, int num)
+        public static MtuChangePacket FromRemaining(byte[] array, int offset)
         {
-            // The body is whatever follows offset num; e.g. a 100-byte array with num 24 gives a
+            // The body is whatever follows offset; e.g. a 100-byte array with offset 24 gives a
             // 76-byte body.
-            ushort length = (ushort)(array.Length - num);//剩下的字节长度,就是消息体的长度            
+            ushort length = (ushort)(array.Length - offset);//剩下的字节长度,就是消息体的长度            
             // Only sizes the buffer; no bytes are copied from array here.
             return new MtuChangePacket(length);
         }

@@ -19,9 +19,9 @@ namespace StreamSerialization
     {          
         public override FormatStyle ContractFormatStyle { get { return FormatStyle.Stream; } }
 
-        public MessageFraming.MessageHeader ParseFrame(byte[] array, int num)
+        public MessageFraming.MessageHeader ParseFrame(byte[] array, int offset)
         {
-            return MessageHeader.Parse(array, num);
+            return MessageHeader.Parse(array, offset);
         }
 
         //消息起始标记

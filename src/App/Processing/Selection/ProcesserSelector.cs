@@ -40,43 +40,43 @@ namespace App.Processing.Selection
         }
        
        
-        public IMessageProcessor FindProcesser(int num)
+        public IMessageProcessor FindProcesser(int messageType)
         {
             // This cache lookup runs outside the lock.
-            if (m_DicOfferToProcess.ContainsKey(num))
+            if (m_processerCache.ContainsKey(messageType))
             {
-                return m_DicOfferToProcess[num];
+                return m_processerCache[messageType];
             }
 
             // When no processor matches, null is returned and nothing is cached, so the same type
             // is scanned again on the next call.
-            IMessageProcessor rightRule = null;
-            foreach (IMessageProcessor rule in m_processers)
+            IMessageProcessor rightProcesser = null;
+            foreach (IMessageProcessor processer in m_processers)
             {
-                if (rule.CanProcess(num))
+                if (processer.CanProcess(messageType))
                 {
-                    rightRule = rule;
+                    rightProcesser = processer;
                     break;
                 }
             }
-            if (rightRule != null)
+            if (rightProcesser != null)
             {
                 lock (m_lockerOfIndex)
                 {
                     // Two threads can scan the list at the same time; this second check keeps the
                     // first one's result, so Add never sees a duplicate key.
-                    if (!m_DicOfferToProcess.ContainsKey(num))
+                    if (!m_processerCache.ContainsKey(messageType))
                     {
-                        m_DicOfferToProcess.Add(num, rightRule);
+                        m_processerCache.Add(messageType, rightProcesser);
                     }
                 }
 
             }
 
-            return rightRule;
+            return rightProcesser;
         }
        
-        SortedArray<int, IMessageProcessor> m_DicOfferToProcess = new SortedArray<int, IMessageProcessor>();
+        SortedArray<int, IMessageProcessor> m_processerCache = new SortedArray<int, IMessageProcessor>();
         object m_lockerOfIndex = new object();
 
         IList<IMessageProcessor> m_processers=new List<IMessageProcessor>();        
