@@ -25,18 +25,15 @@ namespace ChannelClient2
 
         protected override IUdpTransport BindUdpClient()
         {
-            IUdpTransport udpClient = null;
             // With no IPAddress the socket binds by port alone.
             if (this.IPAddress == null)
             {
-                udpClient = new IUdpTransport(this.ListenPort);
+                return new IUdpTransport(this.ListenPort);
             }
             else
             {
-                udpClient = new IUdpTransport(this.IPAddress, this.ListenPort);
+                return new IUdpTransport(this.IPAddress, this.ListenPort);
             }
-
-            return udpClient;
         }
 
 

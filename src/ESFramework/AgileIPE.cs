@@ -80,8 +80,7 @@ namespace ESFramework
 
         public override string ToString()
         {
-            string s = string.Format("{0}:{1}", this.ipAddress, this.port);
-            return s;
+            return string.Format("{0}:{1}", this.ipAddress, this.port);
         }
 
         public bool Equals(AgileIPE other)
@@ -94,7 +93,7 @@ namespace ESFramework
         {
             AgileIPE other = obj as AgileIPE;
             // The != overload uses ReferenceEquals, so this null test does not recurse.
-            return other != (AgileIPE)null && Equals(other);
+            return other != null && Equals(other);
         }
 
         public static bool operator ==(AgileIPE a, AgileIPE b)

@@ -20,7 +20,7 @@ class Peer : IDisposable
     public Peer(int serverPort)
     {
         this.server = new IPEndPoint(IPAddress.Loopback, serverPort);
-        this.Engine.MessageParser = new MessageFrameParser(this.Helper, 65507, "");
+        this.Engine.MessageParser = new MessageFrameParser(this.Helper, ESFramework.Server.FrameworkCore.NetServer.MaxDatagramSize, "");
         this.Engine.MessageReceived += this.received.Add;
         this.Engine.Start();
     }

@@ -76,7 +76,7 @@ namespace App.Basic.Outbound
         {
             DateTime start = DateTime.Now;
             Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByServer, null);
-            Message ack = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.PingAck);
+            m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.PingAck);
             return (int)(DateTime.Now - start).TotalMilliseconds;
         }
 
@@ -87,7 +87,7 @@ namespace App.Basic.Outbound
         {
             DateTime start = DateTime.Now;
             Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByServer, null, targetUserID);
-            Message ack = m_channelSession.QueryResponseByServer(uns, m_basicMessageTypeRoom.PingAck);
+            m_channelSession.QueryResponseByServer(uns, m_basicMessageTypeRoom.PingAck);
             return (int)(DateTime.Now - start).TotalMilliseconds;
         }
 
@@ -103,12 +103,12 @@ namespace App.Basic.Outbound
                 throw new InvalidOperationException(BasicLanguage.GetValue("ZeroFramework.Class1.1016") + targetUserID + BasicLanguage.GetValue("ZeroFramework.Class1.1017"));
             }
             DateTime start = DateTime.Now;
-            Message uns1 = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByP2PChannel, null, targetUserID);
-            m_channelSession.SendByP2PChannel(uns1, ESFramework.Passive.ActionTypeOnNoP2PChannel.Discard, false, targetUserID, ESFramework.ActionTypeOnChannelIsBusy.Continue);
+            Message uns = m_messageHelper.CreateMessage<EmptyContract>(m_userID, m_basicMessageTypeRoom.PingByP2PChannel, null, targetUserID);
+            m_channelSession.SendByP2PChannel(uns, ESFramework.Passive.ActionTypeOnNoP2PChannel.Discard, false, targetUserID, ESFramework.ActionTypeOnChannelIsBusy.Continue);
 
             // The wait is matched on PingAck plus the request's MessageID, so a reply to a
             // different ping is not counted.
-            Message uns = m_channelSession.ResponseManager.PickupResponse(m_basicMessageTypeRoom.PingAck, uns1.Header.MessageID);
+            m_channelSession.ResponseManager.PickupResponse(m_basicMessageTypeRoom.PingAck, uns.Header.MessageID);
             return (int)(DateTime.Now - start).TotalMilliseconds;
         }
 
@@ -167,8 +167,7 @@ namespace App.Basic.Outbound
             Message uns = m_messageHelper.CreateMessage<List<string>>(m_userID, m_basicMessageTypeRoom.QueryOnlines, list);
 
             Message resUns = m_channelSession.QueryResponse(uns, m_basicMessageTypeRoom.QueryOnlines);
-            Dictionary<string, bool> dic = m_messageHelper.DeserializeBody<Dictionary<string, bool>>(resUns);
-            return dic;
+            return m_messageHelper.DeserializeBody<Dictionary<string, bool>>(resUns);
         }
 
       
