@@ -50,8 +50,8 @@ internal class P2PMessageHandler : IMessageProcessor
 		{
 			ReqUserDataContract reqUserDataContract = this.messageHelper.DeserializeBody<ReqUserDataContract>(message);
 			ESFramework.Server.UserManagement.UserData userData = this.platformUserManager.GetUserData(reqUserDataContract.FriendID);
-			GroupResponseHeader identifier = this.messageHelper.CreateResponseHeader(message.Header);
-			return this.messageHelper.CreateMessage<ResUserDataContract>(identifier, (userData == null) ? null : new ResUserDataContract(reqUserDataContract.FriendID, userData.PublicAddr));
+			GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
+			return this.messageHelper.CreateMessage<ResUserDataContract>(header, (userData == null) ? null : new ResUserDataContract(reqUserDataContract.FriendID, userData.PublicAddr));
 		}
 		if (message.Header.MessageType == this.messageTypeRoom.InviteTcpP2P)
 		{
@@ -60,9 +60,9 @@ internal class P2PMessageHandler : IMessageProcessor
 		}
 		if (message.Header.MessageType == this.messageTypeRoom.GetMyPublicIPE)
 		{
-			GroupResponseHeader identifier = this.messageHelper.CreateResponseHeader(message.Header);
+			GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
 			IPEndPoint ipendPoint = this.userManager.GetUserAddress(message.Header.UserID);
-			return this.messageHelper.CreateMessage<PublicIPEResponseContract>(identifier, new PublicIPEResponseContract(ipendPoint.Address.ToString(), ipendPoint.Port));
+			return this.messageHelper.CreateMessage<PublicIPEResponseContract>(header, new PublicIPEResponseContract(ipendPoint.Address.ToString(), ipendPoint.Port));
 		}
 		if (message.Header.MessageType == this.messageTypeRoom.ReceiveUdpP2PProbe)
 		{
@@ -71,8 +71,8 @@ internal class P2PMessageHandler : IMessageProcessor
 		}
 		if (message.Header.MessageType == this.messageTypeRoom.GetMyPublicUdpPort)
 		{
-			GroupResponseHeader identifier = this.messageHelper.CreateResponseHeader(message.Header);
-			return this.messageHelper.CreateMessage<ResPublicUdpPortContract>(identifier, new ResPublicUdpPortContract(message.SourceAddress.Port));
+			GroupResponseHeader header = this.messageHelper.CreateResponseHeader(message.Header);
+			return this.messageHelper.CreateMessage<ResPublicUdpPortContract>(header, new ResPublicUdpPortContract(message.SourceAddress.Port));
 		}
 		return null;
 	}
